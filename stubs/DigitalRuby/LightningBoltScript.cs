@@ -1,0 +1,17 @@
+// Stand-in for the DigitalRuby Lightning Bolt Effect asset: a bolt between two objects, drawn by nothing.
+using UnityEngine;
+
+namespace DigitalRuby.LightningBolt
+{
+    public class LightningBoltScript : MonoBehaviour
+    {
+        public GameObject StartObject;
+        public GameObject EndObject;
+        public int triggerCount;
+
+        public void Trigger()
+        {
+            triggerCount++;
+        }
+    }
+}
