@@ -1,0 +1,8 @@
+//----------------------------------------
+//  GameDifficult: the story difficulty
+//----------------------------------------
+public enum GameDifficult
+{
+    Easy = 0,
+    Hard,
+}

@@ -1,0 +1,8 @@
+//----------------------------------------
+//  GoldBuyItemType: what gold buys
+//----------------------------------------
+public enum GoldBuyItemType
+{
+    InGameItem = 0,
+    Skin,
+}

@@ -1,0 +1,10 @@
+//----------------------------------------
+//  InventoryItemInfo: rows of the item table (Data/ItemTable)
+//----------------------------------------
+public class InventoryItemInfo
+{
+    public enum InventoryItemValue
+    {
+        DefenseArrowGenPlus = 2,
+    }
+}
