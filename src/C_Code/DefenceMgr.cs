@@ -719,7 +719,7 @@ public class DefenceMgr : MonoBehaviour
         MobScoreCtrl scoreCtrl = obj.GetComponent<MobScoreCtrl>();
         if(2 > multiply)
         {
-            multiply = (int)MobScoreCtrl.Multiply.ZeroX;
+            multiply = 0;
         }
         scoreCtrl.SetNumber(number, multiply);
         scoreCtrl.Reset();
@@ -752,7 +752,7 @@ public class DefenceMgr : MonoBehaviour
 
         NPCCtrl npcCtrl = obj.GetComponent<NPCCtrl>();
         npcCtrl.SetDefenceModeType((DefenceMobType)typeIdx);
-        npcCtrl.InitForeverBloodEffect();
+        npcCtrl.InitForeverBloodEffect(false);
 
         obj.SetActive(false);
     }
@@ -883,7 +883,7 @@ public class DefenceMgr : MonoBehaviour
     {
         yield return new WaitForSeconds(0.7f);
         SoundMgr.Instance.PlayFX(10, 1.0f);
-        InGameMgr.instance.AddExplosionForce(5000, _pcRecoverEffect.transform.position, 1000);
+        InGameMgr.instance.AddExplosionForce(5000, _pcRecoverEffect.transform.position, 1000, -1);
         StartCoroutine(CompleteContinue());
     }
 

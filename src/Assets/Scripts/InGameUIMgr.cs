@@ -753,7 +753,7 @@ public class InGameUIMgr : MonoBehaviour
 		}
 
 		_skillConcentrateGaugeImage = _skillConcentrateGauge.GetComponent<Image>();
-		for (int i = 0; i< (int)InGameMgr.SkillType.Max; ++i)
+		for (int i = 0; i< (int)InGameMgr.SkillType.EndIdx; ++i)
 		{
 			InGameMgr.SkillType type = (InGameMgr.SkillType)i;
 			if (DataMgr.Instance.GetSkillEnable(type))
@@ -1581,7 +1581,7 @@ public class InGameUIMgr : MonoBehaviour
 				_clearEffectDone = false;
 
 				int skillIdx = DataMgr.Instance.GetOpenSkillInClearLevel(targetSkillOpenLevel);
-				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.Max)
+				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.EndIdx)
 				{
 					_skillOpenIconBGImage.sprite = _skillIconSpriteListCtrl.GetSkillIconBGSprite(skillIdx);
 					int skillLevel = DataMgr.Instance.GetOpenSkillLevelInClearLevel(targetSkillOpenLevel, skillIdx);
@@ -2169,7 +2169,7 @@ public class InGameUIMgr : MonoBehaviour
 			{
 				SoundMgr.Instance.StopFX((int)SoundMgr.ActiveFXSoundUintType.GoldCoin);
 				int skillIdx = DataMgr.Instance.GetOpenSkillInClearLevel(InGameMgr.instance.GetCurrentLevel());
-				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.Max)
+				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.EndIdx)
 				{
 					_playerLevelUpEffect.SetActive(true);
 					SoundMgr.Instance.PlayFX(SoundMgr.FXType.addArrow, 1.0f);
@@ -2205,7 +2205,7 @@ public class InGameUIMgr : MonoBehaviour
 			if (!_playerLevelEffectInfo._isChanging)
 			{
 				int skillIdx = InGameMgr.instance.GetLevelUpInfo().newOpenSkill;
-				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.Max)
+				if ((InGameMgr.SkillType)skillIdx != InGameMgr.SkillType.EndIdx)
 				{
 					_skillIconImg.sprite = _skillIconSpriteListCtrl.GetSkillIconSprite(skillIdx, 0);
 					_skillIconBGImg.sprite = _skillIconSpriteListCtrl.GetSkillIconBGSprite(skillIdx);

@@ -979,7 +979,7 @@ public class PlayerCtrl : MonoBehaviour
 
     public void ShotController(PlayerControlType eType, float angle = 0)
     {
-        if (InGameMgr.instance.NowReplay() == false && InGameMgr.instance._eInGameMode == InGameMgr.InGameMode.Stage)
+        if (InGameMgr.instance.NowReplay() == false && InGameMgr.instance._eInGameMode == InGameMgr.InGameMode.Story)
         {
             if (_beforeControlType != PlayerControlType.DragFoward || eType != _beforeControlType)
             {

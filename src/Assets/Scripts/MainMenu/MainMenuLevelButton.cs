@@ -133,7 +133,7 @@ public class MainMenuLevelButton : ButtonInScrollArea {
                 SetActiveHardStar(0, 0);
             } else {
                 SetActiveStar(DataMgr.Instance.GetStageStarCount(_levelNumber, -1));
-                SetActiveHardStar(DataMgr.Instance.GetStageStarCount(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD), DataMgr.Instance.GetStageStarCount(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY));
+                SetActiveHardStar(DataMgr.Instance.GetStageStarCount(_levelNumber, (int)DataMgr.DifficultyType.Hard), DataMgr.Instance.GetStageStarCount(_levelNumber, (int)DataMgr.DifficultyType.Easy));
                 _lockIcon.SetActive(false);
 
                 if (_levelNumber == (DataMgr.Instance.GetLastClearLevel() + 1)) {
@@ -150,17 +150,17 @@ public class MainMenuLevelButton : ButtonInScrollArea {
                     _timeHardRecordSecNumberMgr.SetNumber(0);
                 } else {
                     // EASY
-                    if (DataMgr.Instance.GetUseArrow(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY) == 0) {
+                    if (DataMgr.Instance.GetUseArrow(_levelNumber, (int)DataMgr.DifficultyType.Easy) == 0) {
                         _arrowRecordNumberMgr.SetNumber(0);
                         _arrowMaxNumberMgr.SetNumber(0);
 
                         _timeRecordMinNumberMgr.SetNumber(0);
                         _timeRecordSecNumberMgr.SetNumber(0);
                     } else {
-                        _arrowRecordNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY) - DataMgr.Instance.GetUseArrow(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY));
-                        _arrowMaxNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY));
+                        _arrowRecordNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)DataMgr.DifficultyType.Easy) - DataMgr.Instance.GetUseArrow(_levelNumber, (int)DataMgr.DifficultyType.Easy));
+                        _arrowMaxNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)DataMgr.DifficultyType.Easy));
 
-                        float curTime = DataMgr.Instance.GetClearTime(_levelNumber, (int)MainMenuMgr.DIFFICULTY.EASY);
+                        float curTime = DataMgr.Instance.GetClearTime(_levelNumber, (int)DataMgr.DifficultyType.Easy);
                         int min = (int)curTime / 60;
                         _timeRecordMinNumberMgr.SetNumber(min);
 
@@ -169,17 +169,17 @@ public class MainMenuLevelButton : ButtonInScrollArea {
                     }
 
                     // HARD
-                    if (DataMgr.Instance.GetUseArrow(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD) == 0) {
+                    if (DataMgr.Instance.GetUseArrow(_levelNumber, (int)DataMgr.DifficultyType.Hard) == 0) {
                         _arrowHardRecordNumberMgr.SetNumber(0);
                         _arrowHardMaxNumberMgr.SetNumber(0);
 
                         _timeHardRecordMinNumberMgr.SetNumber(0);
                         _timeHardRecordSecNumberMgr.SetNumber(0);
                     } else {
-                        _arrowHardRecordNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD) - DataMgr.Instance.GetUseArrow(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD));
-                        _arrowHardMaxNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD));
+                        _arrowHardRecordNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)DataMgr.DifficultyType.Hard) - DataMgr.Instance.GetUseArrow(_levelNumber, (int)DataMgr.DifficultyType.Hard));
+                        _arrowHardMaxNumberMgr.SetNumber(DataMgr.Instance.GetMaxArrowCountInLevel(_levelNumber, (int)DataMgr.DifficultyType.Hard));
 
-                        float curHardTime = DataMgr.Instance.GetClearTime(_levelNumber, (int)MainMenuMgr.DIFFICULTY.HARD);
+                        float curHardTime = DataMgr.Instance.GetClearTime(_levelNumber, (int)DataMgr.DifficultyType.Hard);
                         int min = (int)curHardTime / 60;
                         _timeHardRecordMinNumberMgr.SetNumber(min);
 

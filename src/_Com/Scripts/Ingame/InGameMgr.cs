@@ -2406,7 +2406,7 @@ public class InGameMgr : MonoBehaviour
                     {
                         this._gameOverType = GameOverType.EmptyArrow;
                     }
-                    if (this._playerCtrl.GetDeadState() != PlayerCtrl.PlayerDeadState.Alive || this._wifeDamaged)
+                    if (this._playerCtrl.GetDeadState() != PlayerCtrl.PlayerDeadState.Live || this._wifeDamaged)
                     {
                         this._gameOverType = GameOverType.Dead;
                     }
@@ -2415,7 +2415,7 @@ public class InGameMgr : MonoBehaviour
             case InGameMode.Defence:
                 if (this._gameOverType == GameOverType.None)
                 {
-                    if (this._playerCtrl.GetDeadState() != PlayerCtrl.PlayerDeadState.Alive)
+                    if (this._playerCtrl.GetDeadState() != PlayerCtrl.PlayerDeadState.Live)
                     {
                         this._gameOverType = GameOverType.ModeEnd;
                     }

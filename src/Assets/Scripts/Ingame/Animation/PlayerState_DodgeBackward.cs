@@ -30,7 +30,7 @@ public class PlayerState_DodgeBackward : StateMachineBehaviour
 	// OnStateUpdate is called on each Update frame between OnStateEnter and OnStateExit callbacks
 	override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-		if (_pcCtrl.GetDeadState() == PlayerCtrl.DEAD_STATE.Alive)
+		if (_pcCtrl.GetDeadState() == PlayerCtrl.PlayerDeadState.Live)
 		{
 
 			_dodgeTime += InGameMgr.instance.GetInGameDeltaTime(true);
@@ -50,7 +50,7 @@ public class PlayerState_DodgeBackward : StateMachineBehaviour
 
     override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-		if (_pcCtrl.GetDeadState() == PlayerCtrl.DEAD_STATE.Alive)
+		if (_pcCtrl.GetDeadState() == PlayerCtrl.PlayerDeadState.Live)
 		{
 			_pcCtrl.SetPositionAndRotation(_pcCtrl._hidePosition.transform.position, _pcCtrl._hidePosition.transform.rotation);
 

@@ -12,7 +12,7 @@ public class NPCState_AttackStart : StateMachineBehaviour {
 
 	// OnStateUpdate is called on each Update frame between OnStateEnter and OnStateExit callbacks
 	override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-		if (InGameMgr.instance.GetPlayerDeadState() == InGameMgr.PLAYER_DEAD_STATE.NONE)
+		if (InGameMgr.instance.GetPlayerDeadState() == PlayerCtrl.PlayerDeadState.Live)
 		{
 			_time += InGameMgr.instance.GetInGameDeltaTime();
 			float stateTimeRatio = stateInfo.normalizedTime;

@@ -9,7 +9,7 @@ public class NPCState_Chase : StateMachineBehaviour {
         {
             npcSoundVol = 0.6f;
         }
-        if (_npcCtrl._npcLookType == NPCCtrl.NPC_LOOK_TYPE_KIND.NONE)
+        if (_npcCtrl._npcLookType == NPCCtrl.NPCLookType.Normal)
         {
             SoundMgr.Instance.PlayFX(11000, npcSoundVol);
         }

@@ -8,6 +8,6 @@ public class NPCState_Spell : StateMachineBehaviour {
 		_npcCtrl.CastResurrection(true, stateInfo.length * 0.8f);
 	}
     override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-		_npcCtrl.CastResurrection(false);
+		_npcCtrl.CastResurrection(false, 0f);
 	}
 }
