@@ -132,7 +132,8 @@ public static class MyUtil
         return new Vector3(r.x, r.z, v.z);
     }
 
-    public static Vector3 RotateVectorYAngleWithCenter(Vector3 v, Vector3 center, float angle)
+    // v turned about the centre
+    public static Vector3 RotateVectorYAngleWithCenter(Vector3 center, Vector3 v, float angle)
     {
         return center + RotateVectorYAngle(v - center, angle);
     }

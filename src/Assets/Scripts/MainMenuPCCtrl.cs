@@ -1,0 +1,24 @@
+using UnityEngine;
+
+//----------------------------------------
+//  MainMenuPCCtrl: the hero of the main menu
+//----------------------------------------
+public class MainMenuPCCtrl : MonoBehaviour
+{
+    public GameObject _underShadow;
+    public GameObject _bowString;
+
+    bool _drawFlag;
+
+    // the hero draws the bow (the over draw animation)
+    public void SetDrawFlag(bool draw)
+    {
+        _drawFlag = draw;
+        _bowString.SetActive(draw);
+    }
+
+    public void SetActiveUnderShadow(bool active)
+    {
+        _underShadow.SetActive(active);
+    }
+}
