@@ -1,0 +1,81 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+//----------------------------------------
+//  SceneTable: the scenes the game loads, with their root objects and components (the scene
+//  files are not here); the references they would fill get blank placeholders from the host
+//----------------------------------------
+public static class SceneTable
+{
+    public const string Title = "scTitle";
+
+    const int _spriteListLength = 32;
+
+    public static void Install()
+    {
+        Engine.sceneBuilder = Build;
+        Engine.placeholdersFilled = SizeArrays;
+    }
+
+    // the art lists that the code picks from by index get blank sprites
+    static void SizeArrays(Component c)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (f.FieldType == typeof(Sprite[]) && ((Sprite[])f.GetValue(c)).Length == 0)
+            {
+                f.SetValue(c, Enumerable.Range(0, _spriteListLength).Select(i => new Sprite()).ToArray());
+            }
+        }
+    }
+
+    static GameObject Root(string name, params System.Type[] components)
+    {
+        GameObject g = new GameObject(name);
+        foreach (System.Type type in components)
+        {
+            g.AddComponent(type);
+        }
+        return g;
+    }
+
+    // an array the code walks: children of the owner, each with the components
+    static GameObject[] Children(GameObject owner, string name, int count, params System.Type[] components)
+    {
+        GameObject[] list = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            list[i] = Root(name + i, components);
+            list[i].transform.SetParent(owner.transform);
+        }
+        return list;
+    }
+
+    static void Build(string scene)
+    {
+        Root("Main Camera", typeof(Camera));
+        switch (scene)
+        {
+            case "scTitle":
+                Root("SoundMgr", typeof(SoundMgr));
+                Root("StoreMgr", typeof(StoreMgr));
+                Root("TutorialMgr", typeof(TutorialMgr));
+                Root("TitleMgr", typeof(TitleMgr));
+                break;
+            case "scCartoon":
+                GameObject cartoon = Root("CartoonMgr", typeof(CartoonMgr));
+                cartoon.GetComponent<CartoonMgr>()._sceneList = Children(cartoon, "Scene", 3, typeof(Animator), typeof(CartoonSceneMgr));
+                break;
+            case "scMainMenu":
+                Root("MainMenuMgr", typeof(MainMenuMgr));
+                break;
+            case "scEnding":
+                Root("EndingCtrl", typeof(EndingCtrl));
+                break;
+            default:
+                Debug.Log("no scene " + scene);
+                break;
+        }
+    }
+}

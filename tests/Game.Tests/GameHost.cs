@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+// The host's part for the tests: a fresh game on an empty save folder, scenes from the start's scene
+// table, frames, clicks. The save folders are this test run's own; each test starts them empty.
+public static class GameHost
+{
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "archery-tests-" + Environment.ProcessId);
+
+    [ModuleInitializer]
+    internal static void SetFolders()
+    {
+        Environment.SetEnvironmentVariable("ARCHERY_DATA_PATH", Path.Combine(DataPath, "data"));
+        Environment.SetEnvironmentVariable("ARCHERY_CACHE_PATH", Path.Combine(DataPath, "cache"));
+    }
+
+    // a new start of the game: the managers are made anew; the saves are kept only when asked
+    public static void Restart(bool keepSaves = false)
+    {
+        Engine.Reset();
+        if (!keepSaves)
+        {
+            foreach (string dir in new[] { Application.persistentDataPath, Application.temporaryCachePath })
+            {
+                Directory.Delete(dir, true);
+                Directory.CreateDirectory(dir);
+            }
+        }
+        foreach (Type type in new[] { typeof(DataMgr), typeof(PluginMgr), typeof(MyGameCenterMgr), typeof(MyTime) })
+        {
+            type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+        Application.quitRequested = false;
+        SceneTable.Install();
+    }
+
+    // a fresh game through the title to the main menu
+    public static void StartToMainMenu(bool keepSaves = false)
+    {
+        Restart(keepSaves);
+        Engine.LoadScene("scTitle");
+        Engine.RunSeconds(5.0f);
+        Click("OnTouchScreen");
+        if (DataMgr.Instance.GetIsFirstRun())
+        {
+            Click("OnClickBloodEffectClose");
+        }
+        Engine.RunSeconds(4.0f);
+        if (Engine.currentScene == "scCartoon")
+        {
+            Click("OnClickExitButton");
+            Engine.RunSeconds(4.0f);
+        }
+        Assert.Equal("scMainMenu", Engine.currentScene);
+    }
+
+    public static void Click(string handler, params object[] args)
+    {
+        Assert.True(Engine.Click(handler, args) > 0, handler + " reached nothing");
+        Engine.RunFrame();
+    }
+
+    public static T Find<T>() where T : Component
+    {
+        return Engine.FindAll<T>().First();
+    }
+
+    public static void NoErrors()
+    {
+        Assert.Empty(Engine.errors);
+    }
+}

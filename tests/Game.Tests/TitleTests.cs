@@ -1,0 +1,117 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+// Title: boot and loading, touch to start, cloud sync, exit.
+public class TitleTests
+{
+    static TitleMgr Boot(bool keepSaves = false)
+    {
+        GameHost.Restart(keepSaves);
+        Engine.LoadScene("scTitle");
+        Engine.RunSeconds(5.0f);
+        return GameHost.Find<TitleMgr>();
+    }
+
+    [Fact]
+    public void BootOnAnEmptySaveFolderLoadsSavesAndShowsTheTouchScreen()
+    {
+        TitleMgr title = Boot();
+        Assert.True(DataMgr.Instance.IsLoaded());
+        foreach (string file in new[] { "GD.dat", "EGD.dat", "NOD.dat", "PD.dat" })
+        {
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, file)), file);
+        }
+        Assert.Equal(100, PluginMgr.Instance.GetGoldSum());
+        Assert.Equal(0, PluginMgr.Instance.GetTodayRewardIdx());
+        Assert.Equal(100, title._loadingNumber.GetComponent<MyNumber>().GetNumber());
+        Assert.True(title._touchScreen.activeSelf);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void TouchStartsTheComicOnAFirstRunAndTheMainMenuAfter()
+    {
+        TitleMgr title = Boot();
+        GameHost.Click("OnTouchScreen");
+        Assert.True(title._selectBloodEffectPopup.activeSelf);
+        GameHost.Click("OnClickBloodEffectBlack");
+        GameHost.Click("OnClickBloodEffectClose");
+        Engine.RunSeconds(3.0f);
+        Assert.Equal("scCartoon", Engine.currentScene);
+
+        Boot(true);
+        Assert.False(DataMgr.Instance.GetBloodEffectFlag());
+        GameHost.Click("OnTouchScreen");
+        Engine.RunSeconds(3.0f);
+        Assert.Equal("scMainMenu", Engine.currentScene);
+        GameHost.NoErrors();
+    }
+
+    // another device's record in the cloud: level 1 cleared on easy, 900 gold
+    static void CloudHoldsAnotherDevice()
+    {
+        CloudServices.SetString("gold", "900");
+        CloudServices.SetString("lastLevel", "1");
+        CloudServices.SetString("starCount", "3");
+        CloudServices.SetString("survivalBest", "0");
+        CloudServices.SetString("level_0_0", "2;10");
+        CloudServices.SetString("level_0_1", "3;20");
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void CloudSyncMergesUploadsOrStopsUsingTheCloud(int choice)
+    {
+        GameHost.Restart();
+        CloudHoldsAnotherDevice();
+        Engine.LoadScene("scTitle");
+        Engine.RunSeconds(5.0f);
+        TitleMgr title = GameHost.Find<TitleMgr>();
+        Assert.True(title._cloudSyncPopup.activeSelf);
+        Assert.Equal(900, PluginMgr.Instance.GetCurrentCloudDataInfo().gold);
+
+        GameHost.Click("OnClickDataType", choice);
+        GameHost.Click("OnClickComplete");
+        Engine.RunSeconds(2.0f);
+        switch (choice)
+        {
+            case 0:
+                Assert.Equal(900, PluginMgr.Instance.GetGoldSum());
+                Assert.Equal(1, DataMgr.Instance.GetLastClearLevel());
+                Assert.Equal(FileSaveData.CloudSyncType.Use, DataMgr.Instance.GetCloudSyncType());
+                break;
+            case 1:
+                Assert.Equal(100, PluginMgr.Instance.GetGoldSum());
+                Assert.Equal("100", CloudServices.GetString("gold"));
+                Assert.Equal("-1", CloudServices.GetString("lastLevel"));
+                break;
+            case 2:
+                Assert.Equal(FileSaveData.CloudSyncType.NoUse, DataMgr.Instance.GetCloudSyncType());
+                Assert.Equal("900", CloudServices.GetString("gold"));
+                break;
+        }
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void EscapeOpensTheExitPopupThatQuitsOrCloses()
+    {
+        TitleMgr title = Boot();
+        Input.SetKeyUp(KeyCode.Escape);
+        Engine.RunFrame();
+        Assert.True(title._exitPopup.activeSelf);
+        GameHost.Click("OnClickExitCancel");
+        Engine.RunSeconds(1.0f);
+        Assert.False(title._exitPopup.activeSelf);
+        Input.SetKeyUp(KeyCode.Escape);
+        Engine.RunFrame();
+        GameHost.Click("OnClickExitOK");
+        Assert.True(Application.quitRequested);
+        GameHost.NoErrors();
+    }
+}
