@@ -15,12 +15,17 @@ public static class SceneTable
     public static void Install()
     {
         Engine.sceneBuilder = Build;
-        Engine.placeholdersFilled = SizeArrays;
+        Engine.placeholdersFilled = Arrange;
     }
 
-    // the art lists that the code picks from by index get blank sprites
-    static void SizeArrays(Component c)
+    // what the scene holds hidden at its start, and the art lists that the code picks from by index
+    static void Arrange(Component c)
     {
+        if (c is TitleMgr title)
+        {
+            title._touchScreen.SetActive(false);
+            title._cloudSyncPopup.SetActive(false);
+        }
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
             if (f.FieldType == typeof(Sprite[]) && ((Sprite[])f.GetValue(c)).Length == 0)

@@ -76,8 +76,10 @@ public class TitleTests
         Assert.Equal(900, PluginMgr.Instance.GetCurrentCloudDataInfo().gold);
 
         GameHost.Click("OnClickDataType", choice);
-        GameHost.Click("OnClickComplete");
+        GameHost.Click("OnClickCloudSyncPopupComplete");
         Engine.RunSeconds(2.0f);
+        // a merge is done at once: the popup closes and the touch screen shows
+        Assert.Equal(choice == 0, title._touchScreen.activeSelf);
         switch (choice)
         {
             case 0:

@@ -102,6 +102,7 @@ using System.Collections.Generic;
 
 				PlayBGMNow( _currentBGMID);
 			}
+			_nextBGMID						= -1;
 		}
 
 		for( int i = 0; i < _addCount; i++)

@@ -462,7 +462,8 @@ public class TitleMgr : MonoBehaviour {
     }
     public void OnClickCloudSyncPopupComplete()
     {
-        _cloudSyncPopupCtrl.OnClickComplete();
+        if (_cloudSyncPopupCtrl.OnClickComplete())
+            OnClickCloudSyncPopupClose();
     }
 
     // 받아온 상태에서 취소를 눌렀을 경우.
