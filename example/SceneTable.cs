@@ -45,6 +45,12 @@ public static class SceneTable
         return g;
     }
 
+    static GameObject Sized(GameObject g, float width, float height)
+    {
+        ((RectTransform)g.transform).sizeDelta = new Vector2(width, height);
+        return g;
+    }
+
     // an array the code walks: children of the owner, each with the components
     static GameObject[] Children(GameObject owner, string name, int count, params System.Type[] components)
     {
@@ -74,6 +80,11 @@ public static class SceneTable
                 break;
             case "scMainMenu":
                 Root("MainMenuMgr", typeof(MainMenuMgr));
+                LevelButtonScrollPanel levels = Root("LevelList", typeof(LevelButtonScrollPanel)).GetComponent<LevelButtonScrollPanel>();
+                levels._scrollRectObject = Sized(Root("LevelScroll"), 1000, 300);
+                levels._firstButton = Sized(Root("LevelButton", typeof(MainMenuLevelButton)), 200, 200);
+                levels._buttonPrefab = Sized(Engine.Asset("LevelButtonPrefab"), 200, 200);
+                levels._buttonPrefab.AddComponent<MainMenuLevelButton>();
                 break;
             case "scEnding":
                 Root("EndingCtrl", typeof(EndingCtrl));

@@ -76,7 +76,7 @@ public class LevelButtonScrollPanel : MonoBehaviour
 
         if(_endLevelIdx + 1 < drawLengh)
         {
-            drawLengh = _endLevelIdx - 1;
+            drawLengh = _endLevelIdx + 1;
         }
 
         // 시작 level
