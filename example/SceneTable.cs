@@ -16,6 +16,7 @@ public static class SceneTable
     {
         Engine.sceneBuilder = Build;
         Engine.placeholdersFilled = Arrange;
+        UnityEngine.UI.Toggle.valueChanged = toggle => toggle.GetComponentInParent<SkillPageIconCtrl>()?.ChangeToggle();
     }
 
     // what the scene holds hidden at its start, and the art lists that the code picks from by index
@@ -25,6 +26,22 @@ public static class SceneTable
         {
             title._touchScreen.SetActive(false);
             title._cloudSyncPopup.SetActive(false);
+        }
+        else if (c is MainMenuMgr menu)
+        {
+            menu._defenceModeLockPopup.transform.localScale = Vector3.zero;
+            menu._gamePlayInfoCtrlObject.GetComponent<GamePlayInfoCtrl>();
+        }
+        else if (c is SkillPageCtrl page)
+        {
+            page._skillAllOpenInfoPopup.SetActive(false);
+        }
+        else if (c is DefencePopupCtrl defence)
+        {
+            Engine.Placeholders(defence, "_difficultySelectButtons", 2);
+            Engine.Placeholders(defence, "_itemSlots", 4);
+            Engine.Placeholders(defence, "_itemSlotCancelButtons", 4);
+            Engine.Placeholders(defence, "_itemSlotEmptyCountShadows", 4);
         }
         foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {

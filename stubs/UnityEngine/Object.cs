@@ -141,11 +141,9 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                    return c;
-            }
+                foreach (Component c in t.gameObject._components)
+                    if (c is T found && !c._destroyed)
+                        return found;
             return default(T);
         }
     }

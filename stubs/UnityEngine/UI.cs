@@ -35,7 +35,21 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn;
+        // the host's wiring of the toggle's value-changed event (the scene's listeners)
+        public static System.Action<Toggle> valueChanged;
+        bool _isOn;
+
+        public bool isOn
+        {
+            get { return _isOn; }
+            set
+            {
+                if (_isOn == value)
+                    return;
+                _isOn = value;
+                valueChanged?.Invoke(this);
+            }
+        }
     }
 
     public class ScrollRect : MonoBehaviour

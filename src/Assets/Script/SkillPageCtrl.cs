@@ -47,7 +47,7 @@ public class SkillPageCtrl : MonoBehaviour {
             _skillAllOpenComplete.SetActive(false);
 
             if (!DataMgr.Instance._skillAllOpenButtonInfoPopup) {
-                DataMgr.Instance._skillAllOpenButtonInfoPopup = false;
+                DataMgr.Instance._skillAllOpenButtonInfoPopup = true;
                 _skillAllOpenInfoPopup.SetActive(true);
             }
         }

@@ -900,10 +900,24 @@ public class DataMgr
         return (int)InGameMgr.SkillType.EndIdx;
     }
 
-    // whether a clear level opens several skills to choose from
+    // a skill's first level opens by itself; a later one that opens with others is chosen
+    bool IsSelectSkillLevel(int skillType, int skillLevel)
+    {
+        return skillLevel > 0 && GetOpenSkillCountInClearLevel(_arrSkillInfo[skillType][skillLevel].openClearLevel.GetValue()) > 1;
+    }
+
+    // whether a clear level opens skills to choose from
     public bool GetSelectSkillInClearLevel(int clearLevel)
     {
-        return GetOpenSkillCountInClearLevel(clearLevel) > 1;
+        for (int k = 0; k < _skillTypeCount; k++)
+        {
+            int level = GetOpenSkillLevelInClearLevel(clearLevel, k);
+            if (level >= 0 && IsSelectSkillLevel(k, level))
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     public bool IsOnlyOneSkillInClearLevel(InGameMgr.SkillType type, int clearLevel)
@@ -914,7 +928,7 @@ public class DataMgr
     public SkillOpenInfo GetSkillOpenInfo(int clearLevel)
     {
         SkillOpenInfo info = new SkillOpenInfo();
-        info.levelUp = GetSelectSkillInClearLevel(clearLevel);
+        info.levelUp = GetOpenSkillCountInClearLevel(clearLevel) != 1;
         info.skillType = GetOpenSkillInClearLevel(clearLevel);
         info.skillLevel = info.skillType < _skillTypeCount ? GetOpenSkillLevelInClearLevel(clearLevel, info.skillType) : 0;
         return info;
@@ -965,7 +979,7 @@ public class DataMgr
         return false;
     }
 
-    // a skill's level: its levels opened by cleared levels (chosen where there is a choice); -1 none
+    // a skill's level: its levels opened by cleared levels (the chosen one where there is a choice); -1 none
     public void CheckSkillLevel()
     {
         for (int k = 0; k < _skillTypeCount; k++)
@@ -978,7 +992,7 @@ public class DataMgr
                 {
                     continue;
                 }
-                if (GetSelectSkillInClearLevel(level) && !IsSelectedSkill(k, level))
+                if (IsSelectSkillLevel(k, i) && !IsSelectedSkill(k, level))
                 {
                     continue;
                 }

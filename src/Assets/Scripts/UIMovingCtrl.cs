@@ -36,6 +36,18 @@ public class UIMovingCtrl : MonoBehaviour
     Action _NoticeMovingEnd;
     Action _NoticeScaleEnd;
 
+    // the scale the object stands at is its current scale target
+    void Awake()
+    {
+        for (int i = 0; _targetScale != null && i < _targetScale.Length; i++)
+        {
+            if (_targetScale[i] == GetRT().localScale.x)
+            {
+                _currentScale = i;
+            }
+        }
+    }
+
     RectTransform GetRT()
     {
         if (_rt == null)
