@@ -116,7 +116,8 @@ public class SkillPageOfferTests
     {
         GameHost.StartToMainMenu();
         SkillPageCtrl page = GameHost.Find<MainMenuMgr>()._skillPopup.GetComponent<SkillPageCtrl>();
-        Engine.RunFrame();
+        GameHost.Click("OnClickSkillPageOpenButton");
+        Engine.RunSeconds(1.0f);
         Assert.True(page._skillAllOpenInfoPopup.activeSelf);
         page._skillAllOpenInfoPopup.SetActive(false);
         page.Reflesh();
