@@ -31,6 +31,13 @@ public static class SceneTable
         {
             menu._defenceModeLockPopup.transform.localScale = Vector3.zero;
             menu._gamePlayInfoCtrlObject.GetComponent<GamePlayInfoCtrl>();
+            menu._skillOptionPopup.GetComponent<SkillButtonOptionCtrl>();
+            menu._dailyRewardPopup.GetComponent<DailyRewardPopupCtrl>();
+        }
+        else if (c is ButtonScrollAreaMgr list)
+        {
+            Sized(list._scrollRect, 800, 600);
+            Sized(list._buttonPrefab, 800, 100);
         }
         else if (c is SkillPageCtrl page)
         {

@@ -87,3 +87,103 @@ public class MainMenuTests
         GameHost.NoErrors();
     }
 }
+
+// Main menu: the options, the replays page, the rank lists and game centre, the other modes.
+public class MainMenuOptionTests
+{
+    [Fact]
+    public void OptionsAreSavedToTheOptionFileAndReadBackOnTheNextStart()
+    {
+        GameHost.StartToMainMenu();
+        MainMenuMgr menu = GameHost.Find<MainMenuMgr>();
+        GameHost.Click("OnClickMenuButton");
+        GameHost.Click("OnClickBGMButton");
+        GameHost.Click("OnClickFXButton");
+        GameHost.Click("OnClickShadowButton");
+        GameHost.Click("OnClickBloodTypeButton");
+        menu._joystickSensitivityObject.GetComponent<Slider>().value = 1.0f;
+        GameHost.Click("OnClickJoystickSensitivity");
+        menu._joystickSizeSliderObjet.GetComponent<Slider>().value = 0.0f;
+        GameHost.Click("OnClickJoystickSize");
+        SkillButtonOptionCtrl buttons = menu._skillOptionPopup.GetComponent<SkillButtonOptionCtrl>();
+        buttons.OnClickSkillButton(0);
+        buttons.OnClickSlot(12);
+        GameHost.Click("OnClickDetaileButtonType", 1);
+        GameHost.Click("OnClickLanguageButton", 1);
+        Assert.Equal("한국어", menu._selectLanguageButton.GetComponent<SelectLanguageButtonCtrl>()._languageNameText.text);
+        GameHost.Click("OnClickCloseAreaButton");
+
+        GameHost.Restart(true);
+        DataMgr.Instance.InitDataMgr();
+        Assert.False(DataMgr.Instance.GetBGMFlag());
+        Assert.False(DataMgr.Instance.GetFXFlag());
+        Assert.False(DataMgr.Instance.GetShadowFlag());
+        Assert.False(DataMgr.Instance.GetBloodEffectFlag());
+        Assert.Equal(1.0f, DataMgr.Instance.GetJosystickSensitivity(), 2);
+        Assert.Equal(0.5f, DataMgr.Instance.GetJoystickScale(), 2);
+        Assert.Equal(12, DataMgr.Instance.GetSkillSelectSlot(0));
+        Assert.False(DataMgr.Instance.GetDetaileButtonHold());
+        Assert.True(DataMgr.Instance._multiLangMgr.NowKorean());
+        Assert.Equal("레벨 {0}", DataMgr.Instance._multiLangMgr.GetString(30063));
+    }
+
+    [Fact]
+    public void AReplayOfALevelPlaysItInReplayMode()
+    {
+        GameHost.StartToMainMenu();
+        ReplayDataMgr replays = DataMgr.Instance._replayDataMgr;
+        replays.StartNewRecord(0);
+        replays.RecordData(0.5, ReplayDataMgr.ReplayDataType.PCControl, 0, 1.0f);
+        replays.EndRecord(3, 5, 15, 12.0, DataMgr.ClearLevelNewRecordType.New, ReplayDataMgr.SaveType.Best);
+        GameHost.Click("OnClickReplayPageButton");
+        Engine.RunSeconds(1.0f);
+        Assert.Equal(3, replays.GetReplayDataInfo(0, ReplayDataMgr.SaveType.Best, 0).starCount);
+
+        GameHost.Find<MainMenuMgr>().GoInGame(0, true, ReplayDataMgr.SaveType.Best);
+        Engine.RunSeconds(2.0f);
+        Assert.Equal("scStage_1", Engine.currentScene);
+        Assert.True(DataMgr.Instance._replayDataMgr.NowReplaying());
+    }
+
+    [Fact]
+    public void RankListsLeaderboardsAndAchievementsOpen()
+    {
+        GameHost.StartToMainMenu();
+        MainMenuMgr menu = GameHost.Find<MainMenuMgr>();
+        GameHost.Click("OnClickStoryRankList");
+        Engine.RunSeconds(1.0f);
+        Assert.True(menu._storyRankListPopup.activeSelf);
+        GameHost.Click("OnClickDefenceRankList");
+        Engine.RunSeconds(1.0f);
+        Assert.True(menu._defenceRankListPopup.activeSelf);
+        int shown = Social.viewsShown;
+        GameHost.Click("OnClickGPGSLeaderBoard");
+        GameHost.Click("OnClickGPGSAchievement");
+        Assert.Equal(shown + 2, Social.viewsShown);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void TargetRangeAndComicButtonsLoadTheirScenesAndBackOpensTheExitPopup()
+    {
+        GameHost.StartToMainMenu();
+        GameHost.Click("OnClickCartoon");
+        Engine.RunSeconds(2.0f);
+        Assert.Equal("scCartoon", Engine.currentScene);
+
+        GameHost.StartToMainMenu(true);
+        GameHost.Click("OnClickTargetRangeMode");
+        Engine.RunSeconds(2.0f);
+        Assert.Equal("scTarget_1", Engine.currentScene);
+
+        GameHost.StartToMainMenu(true);
+        MainMenuMgr menu = GameHost.Find<MainMenuMgr>();
+        GameHost.Find<DailyRewardPopupCtrl>().OnClickClose();
+        Engine.RunSeconds(1.0f);
+        Input.SetKeyUp(KeyCode.Escape);
+        Engine.RunFrame();
+        Assert.True(menu._ExitPopup.activeSelf);
+        GameHost.Click("OnClickExitOK");
+        Assert.True(Application.quitRequested);
+    }
+}
