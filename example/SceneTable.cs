@@ -39,6 +39,14 @@ public static class SceneTable
             Sized(list._scrollRect, 800, 600);
             Sized(list._buttonPrefab, 800, 100);
         }
+        else if (c is PCListCtrl skins)
+        {
+            Engine.Placeholders(skins, "_pcList", 3);
+        }
+        else if (c is GoldCointUICtrl gold)
+        {
+            Engine.Placeholders(gold, "_goldGetEffectObjects", 1);
+        }
         else if (c is SkillPageCtrl page)
         {
             page._skillAllOpenInfoPopup.SetActive(false);

@@ -1376,6 +1376,11 @@ public class DataMgr
         return -1;
     }
 
+    public string GetIAPNameText(int idx)
+    {
+        return _multiLangMgr.GetString(_arrIAPItem[idx].nameTextID);
+    }
+
     public int GetRemoveAdsShopIdx()
     {
         return GetIAPItemIdxWithProductID("removeAds");

@@ -1488,14 +1488,14 @@ public class MainMenuMgr : MonoBehaviour {
 		if(success == false) {
 			_uiTextBuilder.AppendFormat(
 				DataMgr.Instance._multiLangMgr.GetString(30032),
-				DataMgr.Instance.GetSkinNameText(idx),
+				idx == DataMgr.Instance.GetRemoveAdsShopIdx() || DataMgr.Instance.isAllOpenSkillID(idx) ? DataMgr.Instance.GetIAPNameText(idx) : DataMgr.Instance.GetSkinNameText(idx),
 				msg
 			);
 		}
 		else {
 			_uiTextBuilder.AppendFormat(
 				DataMgr.Instance._multiLangMgr.GetString(30031),
-				DataMgr.Instance.GetSkinNameText(idx)
+				idx == DataMgr.Instance.GetRemoveAdsShopIdx() || DataMgr.Instance.isAllOpenSkillID(idx) ? DataMgr.Instance.GetIAPNameText(idx) : DataMgr.Instance.GetSkinNameText(idx)
 			);
 		}
 		
@@ -1540,6 +1540,7 @@ public class MainMenuMgr : MonoBehaviour {
 					_connectingCircle.SetActive(false);
 
 					_subPopupPanel.SetActive(false);
+					_currentSubpopup = SubPopupType.None;
 				}
 				break;
 			case SubPopupType.CloudSyncPopup:
