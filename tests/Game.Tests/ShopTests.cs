@@ -38,6 +38,7 @@ public class ShopTests
         Engine.RunSeconds(1.0f);
         Assert.True(NotEnoughGoldPopup().activeSelf);
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(0));
+        GameHost.Click("OnClickNotEnoughPopupNo");
 
         PluginMgr.Instance.AddGold(1000);
         Menu().OpenCheckGoldUsePopup(GoldBuyItemType.InGameItem, 0);
