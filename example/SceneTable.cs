@@ -39,6 +39,19 @@ public static class SceneTable
             Sized(list._scrollRect, 800, 600);
             Sized(list._buttonPrefab, 800, 100);
         }
+        else if (c is InGameMgr level)
+        {
+            level._wifeObject = null;
+        }
+        else if (c is InGameUIMgr ui)
+        {
+            Engine.Placeholders(ui, "_abilityNItemUseButton", 3);
+            Engine.Placeholders(ui, "_abilityNItemIconObject", 3);
+        }
+        else if (c is TutorialUI tutorial)
+        {
+            Engine.Placeholders(tutorial, "_tutorialAniPrefabList", 3);
+        }
         else if (c is PCListCtrl skins)
         {
             Engine.Placeholders(skins, "_pcList", 3);
@@ -95,6 +108,17 @@ public static class SceneTable
         return list;
     }
 
+    // a level: its managers, the hero and the light the code finds by name; its NPCs, scenery and
+    // targets are the level's own content
+    static void Level(InGameMgr.InGameMode mode)
+    {
+        Root("DefaultDirectionalLight", typeof(Light));
+        GameObject player = Root("Player", typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(PlayerCtrl));
+        player.tag = "Player";
+        Root("InGameMgr", typeof(InGameMgr)).GetComponent<InGameMgr>()._eInGameMode = mode;
+        Root("InGameUIMgr", typeof(UnityEngine.UI.CanvasScaler), typeof(InGameUIMgr));
+    }
+
     static void Build(string scene)
     {
         Root("Main Camera", typeof(Camera));
@@ -122,7 +146,14 @@ public static class SceneTable
                 Root("EndingCtrl", typeof(EndingCtrl));
                 break;
             default:
-                Debug.Log("no scene " + scene);
+                if (scene.StartsWith("scStage_"))
+                {
+                    Level(InGameMgr.InGameMode.Story);
+                }
+                else
+                {
+                    Debug.Log("no scene " + scene);
+                }
                 break;
         }
     }
