@@ -10,6 +10,9 @@ public static class SceneTable
 {
     public const string Title = "scTitle";
 
+    // what a level scene holds besides its managers (NPCs, scenery, targets): the tests place it
+    public static System.Action<InGameMgr> levelContent;
+
     const int _spriteListLength = 32;
 
     public static void Install()
@@ -42,6 +45,14 @@ public static class SceneTable
         else if (c is InGameMgr level)
         {
             level._wifeObject = null;
+        }
+        else if (c is PlayerCtrl hero && hero.name == "Player")
+        {
+            // the arrow prefab: tagged and with its collider, as the asset is
+            hero._arrow = Engine.Asset("ArrowPrefab");
+            hero._arrow.tag = "ARROW";
+            hero._arrow.AddComponent<CapsuleCollider>().isTrigger = true;
+            hero._arrow.GetComponent<ArrowCtrl>();
         }
         else if (c is InGameUIMgr ui)
         {
@@ -115,7 +126,10 @@ public static class SceneTable
         Root("DefaultDirectionalLight", typeof(Light));
         GameObject player = Root("Player", typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(PlayerCtrl));
         player.tag = "Player";
-        Root("InGameMgr", typeof(InGameMgr)).GetComponent<InGameMgr>()._eInGameMode = mode;
+        InGameMgr level = Root("InGameMgr", typeof(InGameMgr)).GetComponent<InGameMgr>();
+        level._eInGameMode = mode;
+        level._npcGroup = Root("NPCGroup");
+        levelContent?.Invoke(level);
         Root("InGameUIMgr", typeof(UnityEngine.UI.CanvasScaler), typeof(InGameUIMgr));
     }
 

@@ -95,9 +95,13 @@ namespace UnityEngine
             return default(T);
         }
 
+        // a blank placeholder stands for a hierarchy not here: a blank T is added to it
         public T GetComponentInChildren<T>()
         {
-            return GetComponentsInChildren<T>().FirstOrDefault();
+            T found = GetComponentsInChildren<T>().FirstOrDefault();
+            if (found == null && _placeholder)
+                return GetComponent<T>();
+            return found;
         }
 
         public T[] GetComponentsInChildren<T>()

@@ -37,6 +37,7 @@ public static class GameHost
         }
         Application.quitRequested = false;
         SceneTable.Install();
+        SceneTable.levelContent = null;
     }
 
     // a fresh game through the title to the main menu

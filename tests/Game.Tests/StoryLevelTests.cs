@@ -1,18 +1,243 @@
 using System.Linq;
+using CnControls;
 using UnityEngine;
 using Xunit;
 
-// Story level: a level scene with its NPCs placed as the level would hold them.
+// What a level holds, placed as the missing scene would: NPCs with their head collider, sight and
+// patrol points.
+public static class LevelContent
+{
+    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal)
+    {
+        GameObject npc = new GameObject("NPC");
+        npc.transform.SetParent(level._npcGroup.transform);
+        npc.transform.position = position;
+        npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        npc.AddComponent<Animator>();
+        NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
+        ctrl._npcLookType = look;
+        GameObject head = new GameObject("Head");
+        head.transform.SetParent(npc.transform);
+        head.transform.localPosition = new Vector3(0, 1.7f, 0);
+        head.AddComponent<Rigidbody>();
+        head.AddComponent<SphereCollider>().isTrigger = true;
+        head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = npc;
+        ctrl._headModel = head;
+        GameObject sight = new GameObject("LineOfSight");
+        sight.transform.SetParent(npc.transform);
+        sight.AddComponent<LineOfSight>();
+        return ctrl;
+    }
+
+    // a level with NPCs at these places, entered from the main menu
+    public static InGameMgr Enter(int level, params Vector3[] npcs)
+    {
+        SceneTable.levelContent = mgr =>
+        {
+            foreach (Vector3 p in npcs)
+                PlaceNPC(mgr, p);
+        };
+        DataMgr.Instance.SetCurrentLevel(level);
+        Engine.LoadScene(DataMgr.Instance.GetInGameSceneName());
+        Engine.RunSeconds(1.0f);
+        return InGameMgr.instance;
+    }
+}
+
 public class StoryLevelTests
 {
-    [Fact]
-    public void Probe()
+    static readonly AnimatorStateInfo _state = new AnimatorStateInfo { length = 1.0f };
+
+    // the joystick pulled back toward (x, y), then let go; the animator's Shot state fires
+    public static ArrowCtrl[] Shoot(float x, float y)
+    {
+        PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
+        Animator animator = hero.GetComponent<Animator>();
+        int before = Engine.FindAll<ArrowCtrl>().Count;
+        CnInputManager.isJoystickUIOn = true;
+        Engine.RunFrame();
+        CnInputManager.SetAxis("Horizontal", x);
+        CnInputManager.SetAxis("Vertical", y);
+        Engine.RunSeconds(0.5f);
+        CnInputManager.isJoystickUIOn = false;
+        Engine.RunFrame();
+        PlayerState_Shot shot = new PlayerState_Shot();
+        shot.OnStateEnter(animator, _state, 0);
+        shot.OnStateUpdate(animator, _state, 0);
+        return Engine.FindAll<ArrowCtrl>().Skip(before).ToArray();
+    }
+
+    // the physics engine's report of an arrow entering an NPC's head
+    public static void Hit(ArrowCtrl arrow, NPCCtrl npc)
+    {
+        Engine.RunFrame();
+        Engine.TriggerEnter(npc._headModel, arrow.GetComponent<Collider>());
+    }
+
+    static InGameMgr EnterLevel(int level, params Vector3[] npcs)
     {
         GameHost.StartToMainMenu();
         Engine.errors.Clear();
-        DataMgr.Instance.SetCurrentLevel(0);
-        Engine.LoadScene("scStage_1");
-        Engine.RunSeconds(3.0f);
+        return LevelContent.Enter(level, npcs);
+    }
+
+    [Fact]
+    public void TheJoystickAimsDrawsAndTheShotStateFiresAnArrowTheWayAimed()
+    {
+        InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
+        int arrows = level.GetHaveArrowCount();
+        ArrowCtrl[] shot = Shoot(1, 0);
+        Assert.Single(shot);
+        Assert.Equal(arrows - 1, level.GetHaveArrowCount());
+        Engine.RunFrame();
+        // pulled toward +x, the hero turns and shoots toward -x
+        Assert.Equal(270.0f, GameHost.Find<PlayerCtrl>().transform.eulerAngles.y, 0);
+        Assert.True(shot[0].GetComponent<Rigidbody>().velocity.x < -1.0f);
         GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void MultishotFiresItsArrowsAndPenetrateLetsThemThrough()
+    {
+        GameHost.StartToMainMenu();
+        for (int i = 0; i <= 3; i++)
+        {
+            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
+        }
+        DataMgr.Instance.CheckSkillLevel();
+        InGameMgr level = LevelContent.Enter(4, new Vector3(0, 0, 10), new Vector3(3, 0, 10));
+        Assert.True(level.GetSkillActive(InGameMgr.SkillType.Penetrate));
+        ArrowCtrl[] shot = Shoot(0, -1);
+        Assert.Equal(1 + DataMgr.Instance.GetSkillMultiShotCount(), shot.Length);
+        // a penetrating arrow goes through the first NPC it kills
+        Hit(shot[0], level.GetNPCCtrl(0));
+        Assert.False(shot[0].IsHold());
+
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void KillingEveryNPCClearsTheLevelWithStarsRecordsGoldExpAndTheSuccessPopup()
+    {
+        InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
+        int gold = PluginMgr.Instance.GetGoldSum();
+        ArrowCtrl[] shot = Shoot(0, -1);
+        NPCCtrl npc = level.GetNPCCtrl(0);
+        Hit(shot[0], npc);
+        Assert.True(npc._isDead);
+        Engine.RunSeconds(8.0f);
+        Assert.Equal(FileSaveData.StageState.Clear, DataMgr.Instance.GetLevelClearState(2));
+        // one arrow within the arrow and time conditions: three stars, each paid in gold
+        Assert.Equal(3, DataMgr.Instance.GetStageStarCount(2, 0));
+        Assert.Equal(1, DataMgr.Instance.GetUseArrow(2, 0));
+        Assert.Equal(gold + 3 * DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_StarGold), PluginMgr.Instance.GetGoldSum());
+        Assert.Equal(100, DataMgr.Instance.GetPCExp());
+        Assert.Equal(2, DataMgr.Instance.GetLastClearLevel());
+        Assert.True(GameHost.Find<InGameUIMgr>()._successPopup.activeSelf);
+
+        GameHost.Restart(true);
+        DataMgr.Instance.InitDataMgr();
+        Assert.Equal(3, DataMgr.Instance.GetStageStarCount(2, 0));
+    }
+
+    [Fact]
+    public void AfterAClearNextPlaysTheNextLevelAndRestartAndExitLeave()
+    {
+        InGameMgr level = EnterLevel(3, new Vector3(0, 0, 10));
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Engine.RunSeconds(8.0f);
+        GameHost.Click("OnClickNextButton");
+        Engine.RunSeconds(4.0f);
+        Assert.Equal("scStage_5", Engine.currentScene);
+        Assert.Equal(4, DataMgr.Instance.GetCurrentLevel());
+
+        GameHost.Click("OnClickMenuButton");
+        Engine.RunSeconds(1.0f);
+        GameHost.Click("OnClickRestartButton");
+        Engine.RunSeconds(4.0f);
+        Assert.Equal("scStage_5", Engine.currentScene);
+        Assert.Equal(1, DataMgr.Instance.GetCancelCount(4));
+
+        GameHost.Click("OnClickMenuButton");
+        Engine.RunSeconds(1.0f);
+        GameHost.Click("OnClickEXITButton");
+        Engine.RunSeconds(4.0f);
+        Assert.Equal("scMainMenu", Engine.currentScene);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void RunningOutOfArrowsFailsCountsTheFailAndARewardedAdContinuesWithArrows()
+    {
+        InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
+        int arrows = level.GetHaveArrowCount();
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<WallCtrl>();
+        for (int i = 0; i < arrows; i++)
+        {
+            Engine.TriggerEnter(wall, Shoot(0, -1)[0].GetComponent<Collider>());
+            Engine.RunSeconds(0.5f);
+        }
+        Assert.Equal(0, level.GetHaveArrowCount());
+        Engine.RunSeconds(6.0f);
+        InGameUIMgr ui = GameHost.Find<InGameUIMgr>();
+        Assert.True(ui._failPopup.activeSelf || ui._continuePopup.activeSelf);
+        Assert.Equal(1, DataMgr.Instance.GetFailCount(2));
+
+        GameHost.Click("OnClickRewardAdsbutton");
+        Engine.RunSeconds(5.0f);
+        Assert.Equal(DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_ContinueArrow), level.GetHaveArrowCount());
+        Assert.True(level.IsUsedContinue());
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void PauseStopsTheGameAndResumeGoesOn()
+    {
+        InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
+        GameHost.Click("OnClickMenuButton");
+        Engine.RunFrame();
+        Assert.Equal(0.0f, level.GetInGameDeltaTime());
+        float played = level.GetPlayTime();
+        Engine.RunSeconds(1.0f);
+        Assert.Equal(played, level.GetPlayTime());
+        GameHost.Click("OnClickResumeButton");
+        Engine.RunSeconds(1.0f);
+        Assert.True(level.GetPlayTime() > played);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void TheFirstLevelsTutorialShowsAtItsStartAndEndsByATouch()
+    {
+        InGameMgr level = EnterLevel(0, new Vector3(0, 0, 10));
+        Assert.True(TutorialMgr.Instance.InProgress());
+        Assert.Equal(0.0f, level.GetInGameDeltaTime());
+        GameHost.Click("OnClickScreen");
+        Engine.RunSeconds(1.0f);
+        // the next tutorial follows: it lets the game run and ends when the hero draws
+        Assert.True(TutorialMgr.Instance.InProgress());
+        Assert.True(level.GetInGameDeltaTime() > 0.0f);
+        Shoot(0, -1);
+        Assert.False(TutorialMgr.Instance.InProgress());
+    }
+
+    [Fact]
+    public void AClearSavesItsReplayAndTheReplayFeedsTheRecordedControlsBack()
+    {
+        InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Engine.RunSeconds(8.0f);
+        ReplayDataMgr replays = DataMgr.Instance._replayDataMgr;
+        Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.Best, 0).starCount);
+        Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.New, 0).starCount);
+
+        GameHost.StartToMainMenu(true);
+        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+        GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
+        Engine.RunSeconds(3.0f);
+        Assert.True(InGameMgr.instance.NowReplay());
+        // the recorded draw and release come back: the hero draws and shoots
+        Assert.Contains("tShot", GameHost.Find<PlayerCtrl>().GetComponent<Animator>().triggers);
     }
 }

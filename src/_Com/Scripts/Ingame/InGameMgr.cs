@@ -1980,6 +1980,7 @@ public class InGameMgr : MonoBehaviour
                         {
                             addArrow += DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_ContinueArrow);
                         }
+                        this.CalculateExp();
                         this._newRecordType = DataMgr.Instance.SetClearLevelData(this._currentLevel, this.GetMaxArrowCount() - this.GetHaveArrowCount() + addArrow, this._playTime.GetValue());
                         CheckNewStarReward();
 
