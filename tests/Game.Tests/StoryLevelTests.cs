@@ -240,4 +240,59 @@ public class StoryLevelTests
         // the recorded draw and release come back: the hero draws and shoots
         Assert.Contains("tShot", GameHost.Find<PlayerCtrl>().GetComponent<Animator>().triggers);
     }
+
+    static GameObject Scenery(string tag)
+    {
+        GameObject g = new GameObject(tag);
+        g.tag = tag;
+        g.AddComponent<Collider>();
+        return g;
+    }
+
+    [Fact]
+    public void ArrowsKillByNPCTypeStickInOrBounceOffSceneryAndWallsDestroyThem()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10), NPCCtrl.NPCLookType.Small);
+            LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 10));
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        InGameMgr level = InGameMgr.instance;
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(1));
+        Assert.True(level.GetNPCCtrl(0)._isDead);
+        Assert.True(level.GetNPCCtrl(1)._isDead);
+
+        GameObject rock = Scenery("BG_COLL");
+        ArrowCtrl stuck = Shoot(0, -1)[0];
+        Engine.RunFrame();
+        int live = level.GetLiveArrowCount();
+        Engine.TriggerEnter(stuck.gameObject, rock.GetComponent<Collider>());
+        Engine.RunFrame();
+        Assert.True(stuck != null && stuck.IsHold());
+        Assert.Equal(rock.transform, stuck.transform.parent);
+        Assert.Equal(live - 1, level.GetLiveArrowCount());
+
+        ArrowCtrl bounced = Shoot(0, -1)[0];
+        Engine.RunFrame();
+        Engine.TriggerEnter(bounced.gameObject, Scenery("BG_COLL_BOUNCE").GetComponent<Collider>());
+        Engine.RunFrame();
+        Assert.True(bounced != null);
+        Assert.True(bounced.GetComponent<Rigidbody>().velocity.z < 0.0f);
+
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<WallCtrl>();
+        ArrowCtrl lost = Shoot(0, -1)[0];
+        Engine.RunFrame();
+        Engine.TriggerEnter(wall, lost.GetComponent<Collider>());
+        Engine.RunFrame();
+        Assert.True(lost == null);
+        Assert.False(level.GetNPCCtrl(2)._isDead);
+        GameHost.NoErrors();
+    }
 }

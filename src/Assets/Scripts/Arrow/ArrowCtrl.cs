@@ -240,7 +240,7 @@ public class ArrowCtrl : MonoBehaviour
 
 
             //弓数を減らす
-            InGameMgr.instance.DistroyLiveArrow(gameObject);
+            InGameMgr.instance.DistroyLiveArrow(gameObject, false);
 
             InGameMgr.instance.DeleteNoticePause(GamePause);
 
@@ -419,7 +419,7 @@ public class ArrowCtrl : MonoBehaviour
                 gameObject.transform.SetParent(coll.gameObject.transform);
 
                 //弓数を減らす
-                InGameMgr.instance.DistroyLiveArrow(gameObject);
+                InGameMgr.instance.DistroyLiveArrow(gameObject, false);
 
                 InGameMgr.instance._cameraMgr.SetShake(0.25f, 12, 0.006f);
                 SoundMgr.Instance.PlayFX((int)SoundMgr.SE_List.SE_KILL_ARROW);
