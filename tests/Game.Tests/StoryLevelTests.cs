@@ -7,11 +7,12 @@ using Xunit;
 // patrol points.
 public static class LevelContent
 {
-    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal)
+    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal, float yaw = 0.0f)
     {
         GameObject npc = new GameObject("NPC");
         npc.transform.SetParent(level._npcGroup.transform);
         npc.transform.position = position;
+        npc.transform.rotation = Quaternion.Euler(0, yaw, 0);
         npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
         npc.AddComponent<Animator>();
         NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
@@ -293,6 +294,41 @@ public class StoryLevelTests
         Engine.RunFrame();
         Assert.True(lost == null);
         Assert.False(level.GetNPCCtrl(2)._isDead);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void AnNPCThatSeesTheHeroChasesItAndItsAttackKillsIt()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 8), NPCCtrl.NPCLookType.Normal, 180.0f);
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
+        Animator animator = npc.GetComponent<Animator>();
+
+        NPCState_Awake awake = new NPCState_Awake();
+        awake.OnStateEnter(animator, _state, 0);
+        awake.OnStateUpdate(animator, _state, 0);
+        Assert.Contains("tChase", animator.triggers);
+        Assert.True(npc.GetAleartLineOfSight());
+
+        NPCState_Chase chase = new NPCState_Chase();
+        chase.OnStateEnter(animator, _state, 0);
+        float distance = Vector3.Distance(npc.GetPosition(), InGameMgr.instance.GetPlayerTransform().position);
+        for (int i = 0; i < 300 && !animator.triggers.Contains("tAttack"); i++)
+        {
+            chase.OnStateUpdate(animator, _state, 0);
+            Engine.RunFrame();
+        }
+        Assert.True(Vector3.Distance(npc.GetPosition(), InGameMgr.instance.GetPlayerTransform().position) < distance);
+        Assert.Contains("tAttack", animator.triggers);
+
+        NPCState_AttackStart attack = new NPCState_AttackStart();
+        attack.OnStateEnter(animator, _state, 0);
+        attack.OnStateUpdate(animator, new AnimatorStateInfo { length = 1.0f, normalizedTime = 1.0f }, 0);
+        Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, InGameMgr.instance.GetPlayerDeadState());
         GameHost.NoErrors();
     }
 }
