@@ -331,4 +331,77 @@ public class StoryLevelTests
         Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, InGameMgr.instance.GetPlayerDeadState());
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void SkillsSlowTimeBendShotsAndTurnPenetrateOffWithTheirCooldowns()
+    {
+        GameHost.StartToMainMenu();
+        for (int i = 0; i <= 4; i++)
+        {
+            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
+        }
+        DataMgr.Instance.CheckSkillLevel();
+        InGameMgr level = LevelContent.Enter(4, new Vector3(0, 0, 10), new Vector3(3, 0, 10));
+
+        GameHost.Click("OnClickConcentrate");
+        Engine.RunSeconds(1.0f);
+        Assert.True(level.GetSkillActive(InGameMgr.SkillType.Concentrate));
+        Assert.Equal(DataMgr.Instance.GetSkillConcentrateSlowRatio(), level.GetGameSpeed(), 2);
+        Engine.RunSeconds(12.0f);
+        Assert.False(level.GetSkillActive(InGameMgr.SkillType.Concentrate));
+        Assert.Equal(1.0f, level.GetGameSpeed(), 2);
+        Assert.True(level.NowSkillCooling(InGameMgr.SkillType.Concentrate));
+        GameHost.Click("OnClickConcentrate");
+        Assert.False(level.GetSkillActive(InGameMgr.SkillType.Concentrate));
+
+        GameHost.Click("OnClickBentShot");
+        ArrowCtrl bent = Shoot(0, -1)[0];
+        Engine.RunFrame();
+        Vector3 start = bent.transform.position;
+        Engine.RunSeconds(0.3f);
+        Assert.True(bent.GetComponent<Rigidbody>().isKinematic);
+        Assert.NotEqual(start.x, bent.transform.position.x);
+
+        GameHost.Click("OnClickPenetrate");
+        Assert.False(level.GetSkillActive(InGameMgr.SkillType.Penetrate));
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void GoldMobsPayFieldGoldFarKillsAreAchievedGoldDoublesByAdAndTheReviewPopupComesAtItsLevel()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._isGoldType = true;
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 25));
+        };
+        int review = DataMgr.Instance.GetGameSettingData((int)DataMgr.GameSettingData.LastLevelForShowReviewPopup);
+        DataMgr.Instance.SetCurrentLevel(review);
+        Engine.LoadScene(DataMgr.Instance.GetInGameSceneName());
+        Engine.RunSeconds(1.0f);
+        InGameMgr level = InGameMgr.instance;
+        int gold = PluginMgr.Instance.GetGoldSum();
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Engine.RunSeconds(1.0f);
+        Assert.InRange(PluginMgr.Instance.GetGoldSum() - gold, 2, 10);
+
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(1));
+        Assert.True(Social.achievements.ContainsKey("ACH_DISTANCE"));
+        Engine.RunSeconds(10.0f);
+        gold = PluginMgr.Instance.GetGoldSum();
+        GameHost.Click("OnClickGoldx2Button");
+        Engine.RunSeconds(2.0f);
+        // the stars' gold once more
+        Assert.Equal(gold + 3 * DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_StarGold), PluginMgr.Instance.GetGoldSum());
+
+        GameHost.Click("OnClickNextButton");
+        Engine.RunSeconds(3.0f);
+        Assert.Equal(DataMgr.Instance.GetInGameSceneName(), Engine.currentScene);
+        Assert.True(DataMgr.Instance.GetShowReviewPopup());
+        GameHost.Click("OnClickLikeYesButton");
+        GameHost.Click("OnClickRatingYesButton");
+        Assert.StartsWith("market://", Application.openedURL);
+        GameHost.NoErrors();
+    }
 }
