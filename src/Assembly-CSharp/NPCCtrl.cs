@@ -489,6 +489,7 @@ public class NPCCtrl : MonoBehaviour
                 this._actionCtrl.StartChase();
                 break;
             case NPCCtrl.NPCState.Die:
+                this._isDead = true;
                 this.SetDie(Vector3.zero, -1);
                 break;
             }

@@ -404,4 +404,24 @@ public class StoryLevelTests
         Assert.StartsWith("market://", Application.openedURL);
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void ALevelWithACorpseClearsAndAStoryLevelSpendsNoDefenceItems()
+    {
+        GameHost.StartToMainMenu();
+        PluginMgr.Instance.AddItemCount(1, 1);
+        DataMgr.Instance.SetItemSlotInfo(0, 1);
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+            LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 10))._startState = NPCCtrl.NPCState.Die;
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(1));
+        Hit(Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
+        Engine.RunSeconds(8.0f);
+        Assert.Equal(FileSaveData.StageState.Clear, DataMgr.Instance.GetLevelClearState(2));
+    }
 }

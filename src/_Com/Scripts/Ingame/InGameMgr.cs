@@ -592,7 +592,7 @@ public class InGameMgr : MonoBehaviour
             }
         }
 
-        PluginMgr.Instance.UseSelectedItems();
+        if (isDefence) PluginMgr.Instance.UseSelectedItems();
     }
 
     public void InitSpecialEffect()
