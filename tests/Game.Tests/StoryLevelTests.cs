@@ -424,4 +424,24 @@ public class StoryLevelTests
         Engine.RunSeconds(8.0f);
         Assert.Equal(FileSaveData.StageState.Clear, DataMgr.Instance.GetLevelClearState(2));
     }
+
+    [Fact]
+    public void AReplayOfTheOtherDifficultyPlaysWithItsArrows()
+    {
+        GameHost.StartToMainMenu();
+        DataMgr.Instance.ChangeDifficulty();
+        InGameMgr level = LevelContent.Enter(2, new Vector3(0, 0, 10));
+        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Engine.RunSeconds(8.0f);
+        DataMgr.Instance.ChangeDifficulty();
+
+        GameHost.StartToMainMenu(true);
+        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+        GameHost.Click("OnClickReplayPageButton");
+        GameHost.Click("OnClickChangeReplayDifficulty");
+        GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
+        Engine.RunSeconds(2.0f);
+        Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetMaxArrowCount());
+        Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetHaveArrowCount());
+    }
 }
