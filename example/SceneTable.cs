@@ -129,6 +129,19 @@ public static class SceneTable
         InGameMgr level = Root("InGameMgr", typeof(InGameMgr)).GetComponent<InGameMgr>();
         level._eInGameMode = mode;
         level._npcGroup = Root("NPCGroup");
+        if (mode == InGameMgr.InGameMode.Defence)
+        {
+            // the field the mobs come from, in front of the hero
+            DefenceMgr defence = Root("DefenceMgr", typeof(DefenceMgr)).GetComponent<DefenceMgr>();
+            defence._mobGenLeft = Root("MobGenLeft");
+            defence._mobGenLeft.transform.position = new Vector3(-15, 0, 5);
+            defence._mobGenRight = Root("MobGenRight");
+            defence._mobGenRight.transform.position = new Vector3(15, 0, 27);
+        }
+        else if (mode == InGameMgr.InGameMode.TargetRange)
+        {
+            Root("TargetRangeMgr", typeof(TargetRangeMgr));
+        }
         levelContent?.Invoke(level);
         Root("InGameUIMgr", typeof(UnityEngine.UI.CanvasScaler), typeof(InGameUIMgr));
     }
@@ -163,6 +176,14 @@ public static class SceneTable
                 if (scene.StartsWith("scStage_"))
                 {
                     Level(InGameMgr.InGameMode.Story);
+                }
+                else if (scene.StartsWith("scDefence_"))
+                {
+                    Level(InGameMgr.InGameMode.Defence);
+                }
+                else if (scene == DataMgr._targetRangeSceneName)
+                {
+                    Level(InGameMgr.InGameMode.TargetRange);
                 }
                 else
                 {

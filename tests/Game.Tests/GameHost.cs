@@ -71,6 +71,11 @@ public static class GameHost
         return Engine.FindAll<T>().First();
     }
 
+    public static System.Collections.Generic.List<T> FindAll<T>() where T : Component
+    {
+        return Engine.FindAll<T>();
+    }
+
     public static void NoErrors()
     {
         Assert.Empty(Engine.errors);

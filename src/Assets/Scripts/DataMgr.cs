@@ -93,6 +93,7 @@ public class DataMgr
     const int _arrowScore = 50;                         // taken per arrow used
     const int _timeScore = 10;                          // taken per second
     const int _defenceRewardScore = 10;                 // score per gold
+    const int _targetRangeArrowCount = 30;              // as InGameMgr gives the target range
 
     //----------------------------------------
     //  Variable
@@ -382,9 +383,17 @@ public class DataMgr
         return GetCurrentDifficulty() == (int)DifficultyType.Hard ? _hardSpeedRatio : 1.0f;
     }
 
-    // easy gives half the arrows again
+    // easy gives half the arrows again; a mode's level (InGameMgr.InGameMode) has the mode's arrows
     public int GetMaxArrowCountInLevel(int level, int difficulty)
     {
+        if (level == (int)InGameMgr.InGameMode.Defence)
+        {
+            return GetGameSettingData((int)GameConstData.GameSettingData.Defence_firstArrow);
+        }
+        if (level == (int)InGameMgr.InGameMode.TargetRange)
+        {
+            return _targetRangeArrowCount;
+        }
         int count = _arrLevelInfo[level]._nArrowCount.GetValue();
         return difficulty == (int)DifficultyType.Easy ? count + count / 2 : count;
     }
@@ -409,9 +418,10 @@ public class DataMgr
         return _arrLevelInfo[level]._starConditionUseArrow.GetValue();
     }
 
+    // a mode's level (below 0) has no time condition
     public int GetStageStarConditionPlaySecond(int level)
     {
-        return _arrLevelInfo[level]._starConditionPlaySecond.GetValue();
+        return level < 0 ? 0 : _arrLevelInfo[level]._starConditionPlaySecond.GetValue();
     }
 
     // a clear is one star; the arrow and time conditions add one each

@@ -1,0 +1,83 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Defence: waves of mobs from the tables, kills scored by type, arrows regenerating, the end.
+public class DefenceTests
+{
+    static readonly NPCCtrl.NPCLookType[] _looks =
+    {
+        NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Small, NPCCtrl.NPCLookType.Big, NPCCtrl.NPCLookType.Leader,
+        NPCCtrl.NPCLookType.Leader, NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Stone,
+    };
+
+    // a mob prefab of each defence mob type, as the scene's assets hold them
+    static GameObject MobPrefab(int type)
+    {
+        GameObject mob = Engine.Asset("Mob" + type);
+        mob.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        mob.AddComponent<Animator>();
+        NPCCtrl ctrl = mob.AddComponent<NPCCtrl>();
+        ctrl._npcLookType = _looks[type];
+        ctrl._bodyMaterial = new[] { new Material(), new Material() };
+        Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
+        GameObject head = Engine.Asset("Head");
+        head.transform.SetParent(mob.transform);
+        head.transform.localPosition = new Vector3(0, 1.7f, 0);
+        head.AddComponent<Rigidbody>();
+        head.AddComponent<SphereCollider>().isTrigger = true;
+        head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = mob;
+        ctrl._headModel = head;
+        GameObject sight = Engine.Asset("LineOfSight");
+        sight.transform.SetParent(mob.transform);
+        sight.AddComponent<LineOfSight>();
+        return mob;
+    }
+
+    static InGameMgr EnterDefence(int difficulty)
+    {
+        GameHost.StartToMainMenu();
+        DataMgr.Instance.SetDefenceDifficulty(difficulty);
+        SceneTable.levelContent = level =>
+            GameHost.FindAll<DefenceMgr>().First()._mobPrefab = Enumerable.Range(0, 7).Select(MobPrefab).ToArray();
+        Engine.errors.Clear();
+        Engine.LoadScene(DataMgr.Instance.GetDefenceSceneName(difficulty));
+        Engine.RunSeconds(1.0f);
+        return InGameMgr.instance;
+    }
+
+    static NPCCtrl[] LiveMobs()
+    {
+        return Engine.FindAll<NPCCtrl>().Where(n => !n._isDead).ToArray();
+    }
+
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    public void WavesComeKillsScoreByTypeArrowsRegenerateAndTheEndSavesTheBestAndPays(int difficulty)
+    {
+        InGameMgr level = EnterDefence(difficulty);
+        Assert.Equal("scDefence_" + (difficulty + 1), Engine.currentScene);
+        Engine.RunSeconds(6.0f);
+        NPCCtrl[] mobs = LiveMobs();
+        Assert.NotEmpty(mobs);
+
+        int score = level.GetModeScore();
+        NPCCtrl target = mobs[0];
+        StoryLevelTests.Hit(StoryLevelTests.Shoot(0, -1)[0], target);
+        Assert.True(target._isDead);
+        Assert.Equal(score + DataMgr.Instance.GetDefenceMobScore((int)target.GetDefenceModeType()), level.GetModeScore());
+
+        int arrows = level.GetHaveArrowCount();
+        Engine.RunSeconds(11.0f);
+        Assert.True(level.GetHaveArrowCount() >= arrows + DataMgr.Instance.GetGameSettingData((int)Setting.Setting_DefenceModeArrowGenCount));
+
+        int gold = PluginMgr.Instance.GetGoldSum();
+        int best = level.GetModeScore();
+        level.PlayerDamage();
+        Engine.RunSeconds(8.0f);
+        Assert.Equal(best, DataMgr.Instance.GetDefenceLevelScore(difficulty));
+        Assert.Equal(gold + DataMgr.Instance.GetDefenceReward(best), PluginMgr.Instance.GetGoldSum());
+        GameHost.NoErrors();
+    }
+}
