@@ -64,7 +64,7 @@ public class DefenceTests
 
         int score = level.GetModeScore();
         NPCCtrl target = mobs[0];
-        StoryLevelTests.Hit(StoryLevelTests.Shoot(0, -1)[0], target);
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], target);
         Assert.True(target._isDead);
         Assert.Equal(score + DataMgr.Instance.GetDefenceMobScore((int)target.GetDefenceModeType()), level.GetModeScore());
 

@@ -123,4 +123,15 @@ public class SkillPageOfferTests
         page.Reflesh();
         Assert.False(page._skillAllOpenInfoPopup.activeSelf);
     }
+
+    [Fact]
+    public void ASkillIconsInfoShowsThatIconsLevel()
+    {
+        GameHost.StartToMainMenu();
+        SkillPageCtrl page = GameHost.Find<MainMenuMgr>()._skillPopup.GetComponent<SkillPageCtrl>();
+        GameHost.Click("OnClickSkillPageOpenButton");
+        Engine.RunSeconds(1.0f);
+        Engine.FindAll<SkillPageIconCtrl>().First(i => i.GetSkillTypeIdx() == 3 && i.GetOpenLevel() == 3).OnClickInfoButton();
+        Assert.Equal(1, page._skillInfoMiniPopup.GetComponent<SkillInfoMiniPopupCtrl>()._levelNumber.GetComponent<MyNumber>().GetNumber());
+    }
 }

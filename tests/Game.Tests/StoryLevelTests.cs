@@ -43,11 +43,8 @@ public static class LevelContent
         Engine.RunSeconds(1.0f);
         return InGameMgr.instance;
     }
-}
 
-public class StoryLevelTests
-{
-    static readonly AnimatorStateInfo _state = new AnimatorStateInfo { length = 1.0f };
+    public static readonly AnimatorStateInfo State = new AnimatorStateInfo { length = 1.0f };
 
     // the joystick pulled back toward (x, y), then let go; the animator's Shot state fires
     public static ArrowCtrl[] Shoot(float x, float y)
@@ -63,8 +60,8 @@ public class StoryLevelTests
         CnInputManager.isJoystickUIOn = false;
         Engine.RunFrame();
         PlayerState_Shot shot = new PlayerState_Shot();
-        shot.OnStateEnter(animator, _state, 0);
-        shot.OnStateUpdate(animator, _state, 0);
+        shot.OnStateEnter(animator, State, 0);
+        shot.OnStateUpdate(animator, State, 0);
         return Engine.FindAll<ArrowCtrl>().Skip(before).ToArray();
     }
 
@@ -74,6 +71,12 @@ public class StoryLevelTests
         Engine.RunFrame();
         Engine.TriggerEnter(npc._headModel, arrow.GetComponent<Collider>());
     }
+
+}
+
+public class StoryLevelTests
+{
+    static readonly AnimatorStateInfo _state = LevelContent.State;
 
     static InGameMgr EnterLevel(int level, params Vector3[] npcs)
     {
@@ -87,7 +90,7 @@ public class StoryLevelTests
     {
         InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
         int arrows = level.GetHaveArrowCount();
-        ArrowCtrl[] shot = Shoot(1, 0);
+        ArrowCtrl[] shot = LevelContent.Shoot(1, 0);
         Assert.Single(shot);
         Assert.Equal(arrows - 1, level.GetHaveArrowCount());
         Engine.RunFrame();
@@ -108,10 +111,10 @@ public class StoryLevelTests
         DataMgr.Instance.CheckSkillLevel();
         InGameMgr level = LevelContent.Enter(4, new Vector3(0, 0, 10), new Vector3(3, 0, 10));
         Assert.True(level.GetSkillActive(InGameMgr.SkillType.Penetrate));
-        ArrowCtrl[] shot = Shoot(0, -1);
+        ArrowCtrl[] shot = LevelContent.Shoot(0, -1);
         Assert.Equal(1 + DataMgr.Instance.GetSkillMultiShotCount(), shot.Length);
         // a penetrating arrow goes through the first NPC it kills
-        Hit(shot[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(shot[0], level.GetNPCCtrl(0));
         Assert.False(shot[0].IsHold());
 
         GameHost.NoErrors();
@@ -122,9 +125,9 @@ public class StoryLevelTests
     {
         InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
         int gold = PluginMgr.Instance.GetGoldSum();
-        ArrowCtrl[] shot = Shoot(0, -1);
+        ArrowCtrl[] shot = LevelContent.Shoot(0, -1);
         NPCCtrl npc = level.GetNPCCtrl(0);
-        Hit(shot[0], npc);
+        LevelContent.Hit(shot[0], npc);
         Assert.True(npc._isDead);
         Engine.RunSeconds(8.0f);
         Assert.Equal(FileSaveData.StageState.Clear, DataMgr.Instance.GetLevelClearState(2));
@@ -145,7 +148,7 @@ public class StoryLevelTests
     public void AfterAClearNextPlaysTheNextLevelAndRestartAndExitLeave()
     {
         InGameMgr level = EnterLevel(3, new Vector3(0, 0, 10));
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
         GameHost.Click("OnClickNextButton");
         Engine.RunSeconds(4.0f);
@@ -176,7 +179,7 @@ public class StoryLevelTests
         wall.AddComponent<WallCtrl>();
         for (int i = 0; i < arrows; i++)
         {
-            Engine.TriggerEnter(wall, Shoot(0, -1)[0].GetComponent<Collider>());
+            Engine.TriggerEnter(wall, LevelContent.Shoot(0, -1)[0].GetComponent<Collider>());
             Engine.RunSeconds(0.5f);
         }
         Assert.Equal(0, level.GetHaveArrowCount());
@@ -219,7 +222,7 @@ public class StoryLevelTests
         // the next tutorial follows: it lets the game run and ends when the hero draws
         Assert.True(TutorialMgr.Instance.InProgress());
         Assert.True(level.GetInGameDeltaTime() > 0.0f);
-        Shoot(0, -1);
+        LevelContent.Shoot(0, -1);
         Assert.False(TutorialMgr.Instance.InProgress());
     }
 
@@ -227,7 +230,7 @@ public class StoryLevelTests
     public void AClearSavesItsReplayAndTheReplayFeedsTheRecordedControlsBack()
     {
         InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
         ReplayDataMgr replays = DataMgr.Instance._replayDataMgr;
         Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.Best, 0).starCount);
@@ -264,13 +267,13 @@ public class StoryLevelTests
         Engine.LoadScene("scStage_3");
         Engine.RunSeconds(1.0f);
         InGameMgr level = InGameMgr.instance;
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(1));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(1));
         Assert.True(level.GetNPCCtrl(0)._isDead);
         Assert.True(level.GetNPCCtrl(1)._isDead);
 
         GameObject rock = Scenery("BG_COLL");
-        ArrowCtrl stuck = Shoot(0, -1)[0];
+        ArrowCtrl stuck = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         int live = level.GetLiveArrowCount();
         Engine.TriggerEnter(stuck.gameObject, rock.GetComponent<Collider>());
@@ -279,7 +282,7 @@ public class StoryLevelTests
         Assert.Equal(rock.transform, stuck.transform.parent);
         Assert.Equal(live - 1, level.GetLiveArrowCount());
 
-        ArrowCtrl bounced = Shoot(0, -1)[0];
+        ArrowCtrl bounced = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         Engine.TriggerEnter(bounced.gameObject, Scenery("BG_COLL_BOUNCE").GetComponent<Collider>());
         Engine.RunFrame();
@@ -288,7 +291,7 @@ public class StoryLevelTests
 
         GameObject wall = new GameObject("Wall");
         wall.AddComponent<WallCtrl>();
-        ArrowCtrl lost = Shoot(0, -1)[0];
+        ArrowCtrl lost = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         Engine.TriggerEnter(wall, lost.GetComponent<Collider>());
         Engine.RunFrame();
@@ -355,7 +358,7 @@ public class StoryLevelTests
         Assert.False(level.GetSkillActive(InGameMgr.SkillType.Concentrate));
 
         GameHost.Click("OnClickBentShot");
-        ArrowCtrl bent = Shoot(0, -1)[0];
+        ArrowCtrl bent = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         Vector3 start = bent.transform.position;
         Engine.RunSeconds(0.3f);
@@ -382,11 +385,11 @@ public class StoryLevelTests
         Engine.RunSeconds(1.0f);
         InGameMgr level = InGameMgr.instance;
         int gold = PluginMgr.Instance.GetGoldSum();
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(1.0f);
         Assert.InRange(PluginMgr.Instance.GetGoldSum() - gold, 2, 10);
 
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(1));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(1));
         Assert.True(Social.achievements.ContainsKey("ACH_DISTANCE"));
         Engine.RunSeconds(10.0f);
         gold = PluginMgr.Instance.GetGoldSum();
@@ -420,7 +423,7 @@ public class StoryLevelTests
         Engine.LoadScene("scStage_3");
         Engine.RunSeconds(1.0f);
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(1));
-        Hit(Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
         Assert.Equal(FileSaveData.StageState.Clear, DataMgr.Instance.GetLevelClearState(2));
     }
@@ -431,7 +434,7 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         DataMgr.Instance.ChangeDifficulty();
         InGameMgr level = LevelContent.Enter(2, new Vector3(0, 0, 10));
-        Hit(Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
         DataMgr.Instance.ChangeDifficulty();
 

@@ -24,7 +24,7 @@ public class TargetRangeTests
         InGameMgr range = InGameMgr.instance;
         Assert.Equal(30, range.GetHaveArrowCount());
 
-        ArrowCtrl arrow = StoryLevelTests.Shoot(0, -1)[0];
+        ArrowCtrl arrow = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         // the arrow has flown to the board's middle when the physics engine reports it
         arrow.transform.position = new Vector3(0, arrow.transform.position.y, 9.9f);

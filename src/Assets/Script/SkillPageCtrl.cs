@@ -323,7 +323,7 @@ public class SkillPageCtrl : MonoBehaviour {
 
     // 인포버튼을 각 스킬 아이콘에서 클릭했을때 불리우는 함수
     public void NoticeClickSkillInfoButton(int skillIdx, int level, Vector3 position) {
-        SetActiveInfoPopup(skillIdx, position, true);
+        SetActiveInfoPopup(skillIdx, position, true, level);
     }
 
     // 체크박스를 통해 각 스킬 아이콘에서 클릭했을때 불리우는 함수
