@@ -14,24 +14,10 @@ public class DefenceTests
     // a mob prefab of each defence mob type, as the scene's assets hold them
     static GameObject MobPrefab(int type)
     {
-        GameObject mob = Engine.Asset("Mob" + type);
-        mob.AddComponent<UnityEngine.AI.NavMeshAgent>();
-        mob.AddComponent<Animator>();
-        NPCCtrl ctrl = mob.AddComponent<NPCCtrl>();
-        ctrl._npcLookType = _looks[type];
+        NPCCtrl ctrl = LevelContent.BuildNPC(Engine.Asset, _looks[type]);
         ctrl._bodyMaterial = new[] { new Material(), new Material() };
         Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
-        GameObject head = Engine.Asset("Head");
-        head.transform.SetParent(mob.transform);
-        head.transform.localPosition = new Vector3(0, 1.7f, 0);
-        head.AddComponent<Rigidbody>();
-        head.AddComponent<SphereCollider>().isTrigger = true;
-        head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = mob;
-        ctrl._headModel = head;
-        GameObject sight = Engine.Asset("LineOfSight");
-        sight.transform.SetParent(mob.transform);
-        sight.AddComponent<LineOfSight>();
-        return mob;
+        return ctrl.gameObject;
     }
 
     static InGameMgr EnterDefence(int difficulty)

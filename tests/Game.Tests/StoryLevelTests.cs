@@ -7,26 +7,33 @@ using Xunit;
 // patrol points.
 public static class LevelContent
 {
-    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal, float yaw = 0.0f)
+    // an NPC as a level or a prefab holds it: its head collider and its sight; make gives each object
+    public static NPCCtrl BuildNPC(System.Func<string, GameObject> make, NPCCtrl.NPCLookType look)
     {
-        GameObject npc = new GameObject("NPC");
-        npc.transform.SetParent(level._npcGroup.transform);
-        npc.transform.position = position;
-        npc.transform.rotation = Quaternion.Euler(0, yaw, 0);
+        GameObject npc = make("NPC");
         npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
         npc.AddComponent<Animator>();
         NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
         ctrl._npcLookType = look;
-        GameObject head = new GameObject("Head");
+        GameObject head = make("Head");
         head.transform.SetParent(npc.transform);
         head.transform.localPosition = new Vector3(0, 1.7f, 0);
         head.AddComponent<Rigidbody>();
         head.AddComponent<SphereCollider>().isTrigger = true;
         head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = npc;
         ctrl._headModel = head;
-        GameObject sight = new GameObject("LineOfSight");
+        GameObject sight = make("LineOfSight");
         sight.transform.SetParent(npc.transform);
         sight.AddComponent<LineOfSight>();
+        return ctrl;
+    }
+
+    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal, float yaw = 0.0f)
+    {
+        NPCCtrl ctrl = BuildNPC(name => new GameObject(name), look);
+        ctrl.transform.SetParent(level._npcGroup.transform);
+        ctrl.transform.position = position;
+        ctrl.transform.rotation = Quaternion.Euler(0, yaw, 0);
         return ctrl;
     }
 
