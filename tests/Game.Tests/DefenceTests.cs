@@ -61,9 +61,28 @@ public class DefenceTests
         int gold = PluginMgr.Instance.GetGoldSum();
         int best = level.GetModeScore();
         level.PlayerDamage();
-        Engine.RunSeconds(8.0f);
+        Engine.RunSeconds(5.0f);
+        GameHost.Click("OnClickContinueCancel");
+        Engine.RunSeconds(3.0f);
         Assert.Equal(best, DataMgr.Instance.GetDefenceLevelScore(difficulty));
         Assert.Equal(gold + DataMgr.Instance.GetDefenceReward(best), PluginMgr.Instance.GetGoldSum());
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void AContinueByAdRevivesTheHeroAndItsBlastKillsTheMobsButNotTheHero()
+    {
+        InGameMgr level = EnterDefence(0);
+        Engine.RunSeconds(6.0f);
+        Assert.NotEmpty(LiveMobs());
+        level.PlayerDamage();
+        Engine.RunSeconds(5.0f);
+        Assert.True(GameHost.Find<InGameUIMgr>()._continuePopup.activeSelf);
+        GameHost.Click("OnClickRewardAdsbutton");
+        Engine.RunSeconds(8.0f);
+        Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
+        Assert.Equal(InGameMgr.InGameState.Play, level.GetInGameState());
+        Assert.True(level.IsUsedContinue());
         GameHost.NoErrors();
     }
 }

@@ -655,8 +655,8 @@ public class InGameUIMgr : MonoBehaviour
 					SetActivePopup(InGamePopupType.Fail_Arrow, true);
 					break;
 				case InGameMgr.GameOverType.ModeEnd:
-					if ((InGameMgr.instance.PossibleContinue() && PluginMgr.Instance.RewardAdsReady())
-						|| (InGameMgr.instance.PossibleGoldContinue()))
+					if (InGameMgr.instance.NowDefenceMode() && ((InGameMgr.instance.PossibleContinue() && PluginMgr.Instance.RewardAdsReady())
+						|| (InGameMgr.instance.PossibleGoldContinue())))
 					{
 						SetActivePopup(InGamePopupType.Continue, true);
 					}

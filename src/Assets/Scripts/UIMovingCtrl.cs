@@ -27,6 +27,7 @@ public class UIMovingCtrl : MonoBehaviour
     int _currentScale = 1;
     bool _inactiveAtMoveEnd;
     bool _inactiveAtScaleEnd;
+    bool _scaleSet;
     MyUtil.ChangeValueWithTimeRatioInfo _moveInfo;
     MyUtil.ChangeValueWithTimeRatioInfo _scaleInfo;
     Vector3 _moveFrom;
@@ -36,10 +37,10 @@ public class UIMovingCtrl : MonoBehaviour
     Action _NoticeMovingEnd;
     Action _NoticeScaleEnd;
 
-    // the scale the object stands at is its current scale target
+    // the scale the object stands at is its current scale target, unless one was set before
     void Awake()
     {
-        for (int i = 0; _targetScale != null && i < _targetScale.Length; i++)
+        for (int i = 0; !_scaleSet && _targetScale != null && i < _targetScale.Length; i++)
         {
             if (_targetScale[i] == GetRT().localScale.x)
             {
@@ -153,6 +154,7 @@ public class UIMovingCtrl : MonoBehaviour
 
     public void SetScale(int idx)
     {
+        _scaleSet = true;
         _scaleInfo._isChanging = false;
         _currentScale = idx;
         GetRT().localScale = Vector3.one * GetTargetScale(idx);
@@ -183,6 +185,7 @@ public class UIMovingCtrl : MonoBehaviour
             return;
         }
         _currentScale = idx;
+        _scaleSet = true;
         _bounceBase = 0.0f;
         MyUtil.InitValueWithTimeRatio(ref _scaleInfo, current, GetTargetScale(idx), _scaleTime, delay, elasticRatio, elasticTiming);
     }
