@@ -215,7 +215,18 @@ public class StoryLevelTests
         GameHost.Click("OnClickResumeButton");
         Engine.RunSeconds(1.0f);
         Assert.True(level.GetPlayTime() > played);
-        GameHost.NoErrors();
+
+        // the in-game options are the game's options
+        GameHost.Click("OnClickMenuButton");
+        Engine.RunSeconds(1.0f);
+        GameHost.Click("OnClickOptionButton");
+        GameHost.Click("OnClickBGMButton");
+        GameHost.Click("OnClickShadowButton");
+        GameHost.Click("OnClickOptionSubpopupExit");
+        GameHost.Restart(true);
+        DataMgr.Instance.InitDataMgr();
+        Assert.False(DataMgr.Instance.GetBGMFlag());
+        Assert.False(DataMgr.Instance.GetShadowFlag());
     }
 
     [Fact]
@@ -339,6 +350,9 @@ public class StoryLevelTests
         attack.OnStateEnter(animator, _state, 0);
         attack.OnStateUpdate(animator, new AnimatorStateInfo { length = 1.0f, normalizedTime = 1.0f }, 0);
         Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, InGameMgr.instance.GetPlayerDeadState());
+        Engine.RunSeconds(6.0f);
+        Assert.True(GameHost.Find<InGameUIMgr>()._failPopup.activeSelf);
+        Assert.Equal(1, DataMgr.Instance.GetFailCount(2));
         GameHost.NoErrors();
     }
 
