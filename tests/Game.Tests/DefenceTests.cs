@@ -20,9 +20,12 @@ public class DefenceTests
         return ctrl.gameObject;
     }
 
-    static InGameMgr EnterDefence(int difficulty)
+    static InGameMgr EnterDefence(int difficulty, bool started = false)
     {
-        GameHost.StartToMainMenu();
+        if (!started)
+        {
+            GameHost.StartToMainMenu();
+        }
         DataMgr.Instance.SetDefenceDifficulty(difficulty);
         SceneTable.levelContent = level =>
             GameHost.FindAll<DefenceMgr>().First()._mobPrefab = Enumerable.Range(0, 7).Select(MobPrefab).ToArray();
@@ -83,6 +86,22 @@ public class DefenceTests
         Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
         Assert.Equal(InGameMgr.InGameState.Play, level.GetInGameState());
         Assert.True(level.IsUsedContinue());
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void EquippedItemsAreSpentAndTheArrowMakerAddsToEachRegeneration()
+    {
+        GameHost.StartToMainMenu();
+        PluginMgr.Instance.AddItemCount(2, 2);
+        DataMgr.Instance.SetItemSlotInfo(0, 2);
+        InGameMgr level = EnterDefence(0, true);
+        Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(2));
+        Assert.True(level.GetSpecialEffectBufEnable(SpecialEffectType.AddArrowGenCount));
+        int arrows = level.GetHaveArrowCount();
+        Engine.RunSeconds(10.5f);
+        Assert.True(level.GetHaveArrowCount() >= arrows + DataMgr.Instance.GetGameSettingData((int)Setting.Setting_DefenceModeArrowGenCount)
+            + DataMgr.Instance.GetItemInfoValue1((int)InventoryItemInfo.InventoryItemValue.DefenseArrowGenPlus));
         GameHost.NoErrors();
     }
 }
