@@ -35,8 +35,6 @@ public class Fader : MonoBehaviour, IFader
         }
     }
 
-    public bool Busy { get { return _steps.Count > 0; } }
-
     public IFader FadeIn(float time = 1.0f) { _steps.Enqueue(("in", time, null)); return this; }
     public IFader FadeOut(float time = 1.0f) { _steps.Enqueue(("out", time, null)); return this; }
     public IFader Pause(float time = 1.0f) { _steps.Enqueue(("pause", time, null)); return this; }
