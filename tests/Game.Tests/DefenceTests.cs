@@ -104,4 +104,25 @@ public class DefenceTests
             + DataMgr.Instance.GetItemInfoValue1((int)InventoryItemInfo.InventoryItemValue.DefenseArrowGenPlus));
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void TheDeathGemUsedFromItsButtonKillsEveryMob()
+    {
+        GameHost.StartToMainMenu();
+        PluginMgr.Instance.AddItemCount(4, 1);
+        DataMgr.Instance.SetItemSlotInfo(2, 4);
+        InGameMgr level = EnterDefence(0, true);
+        Engine.RunSeconds(6.0f);
+        NPCCtrl[] mobs = LiveMobs();
+        Assert.NotEmpty(mobs);
+        int score = level.GetModeScore();
+        for (int idx = 0; idx < 3; idx++)
+        {
+            GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(idx);
+        }
+        Engine.RunSeconds(1.0f);
+        Assert.All(mobs, mob => Assert.True(mob._isDead));
+        Assert.True(level.GetModeScore() > score);
+        GameHost.NoErrors();
+    }
 }
