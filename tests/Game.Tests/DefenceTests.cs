@@ -125,4 +125,35 @@ public class DefenceTests
         Assert.True(level.GetModeScore() > score);
         GameHost.NoErrors();
     }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AContinueByGoldRevivesTheHeroWhenTheGoldIsThere(bool enoughGold)
+    {
+        InGameMgr level = EnterDefence(0);
+        if (!enoughGold)
+        {
+            PluginMgr.Instance.UseGold(PluginMgr.Instance.GetGoldSum());
+        }
+        Engine.RunSeconds(3.0f);
+        level.PlayerDamage();
+        Engine.RunSeconds(5.0f);
+        int gold = PluginMgr.Instance.GetGoldSum();
+        GameHost.Click("OnClickContinueGoldButton");
+        int paid = gold - PluginMgr.Instance.GetGoldSum();
+        Engine.RunSeconds(4.0f);
+        if (enoughGold)
+        {
+            Assert.Equal(level.GetContinueGold(0), paid);
+            Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
+            Assert.Equal(InGameMgr.InGameState.Play, level.GetInGameState());
+        }
+        else
+        {
+            Assert.True(GameHost.Find<InGameUIMgr>()._storeCanvas.GetComponent<StoreCtrl>()._notEnoughPopup.activeSelf);
+            Assert.Equal(InGameMgr.InGameState.Over, level.GetInGameState());
+        }
+        GameHost.NoErrors();
+    }
 }
