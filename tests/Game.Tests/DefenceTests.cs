@@ -69,6 +69,7 @@ public class DefenceTests
         Engine.RunSeconds(3.0f);
         Assert.Equal(best, DataMgr.Instance.GetDefenceLevelScore(difficulty));
         Assert.Equal(gold + DataMgr.Instance.GetDefenceReward(best), PluginMgr.Instance.GetGoldSum());
+        Assert.Equal(DataMgr.Instance.GetDefenceLevelScore(-1), Social.scores["SURVIVAL_LEADERBOARD_ID"]);
         GameHost.NoErrors();
     }
 
