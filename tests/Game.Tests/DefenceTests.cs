@@ -16,7 +16,6 @@ public class DefenceTests
     {
         NPCCtrl ctrl = LevelContent.BuildNPC(Engine.Asset, _looks[type]);
         ctrl._bodyMaterial = new[] { new Material(), new Material() };
-        Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
         return ctrl.gameObject;
     }
 

@@ -15,6 +15,7 @@ public static class LevelContent
         npc.AddComponent<Animator>();
         NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
         ctrl._npcLookType = look;
+        Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
         GameObject head = make("Head");
         head.transform.SetParent(npc.transform);
         head.transform.localPosition = new Vector3(0, 1.7f, 0);
@@ -467,5 +468,28 @@ public class StoryLevelTests
         Engine.RunSeconds(2.0f);
         Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetMaxArrowCount());
         Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetHaveArrowCount());
+    }
+
+    [Fact]
+    public void ALeaderCastsAndRaisesADeadNPC()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 14), NPCCtrl.NPCLookType.Leader)._npcResponse = NPCCtrl.NPCResponse.Resurrection;
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        NPCCtrl dead = InGameMgr.instance.GetNPCCtrl(0);
+        NPCCtrl leader = InGameMgr.instance.GetNPCCtrl(1);
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], dead);
+        Engine.RunSeconds(1.0f);
+        NPCState_Spell spell = new NPCState_Spell();
+        spell.OnStateEnter(leader.GetComponent<Animator>(), new AnimatorStateInfo { length = 2.0f }, 0);
+        Engine.RunSeconds(4.0f);
+        Assert.False(dead._isDead);
+        GameHost.NoErrors();
     }
 }
