@@ -492,4 +492,37 @@ public class StoryLevelTests
         Assert.False(dead._isDead);
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void ADeathHeardByAnotherNPCMakesItThinkThenGoToTheBody()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
+            NPCCtrl listener = LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 16));
+            listener._npcSense = NPCCtrl.NPCSense.Hearing;
+            listener._npcResponse = NPCCtrl.NPCResponse.Go;
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        NPCCtrl listener = InGameMgr.instance.GetNPCCtrl(1);
+        Animator animator = listener.GetComponent<Animator>();
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
+        NPCState_Awake awake = new NPCState_Awake();
+        awake.OnStateEnter(animator, _state, 0);
+        awake.OnStateUpdate(animator, _state, 0);
+        Assert.Contains("tThink", animator.triggers);
+
+        NPCState_Think think = new NPCState_Think();
+        think.OnStateEnter(animator, _state, 0);
+        for (int i = 0; i < 150 && !animator.triggers.Contains("tAwake"); i++)
+        {
+            think.OnStateUpdate(animator, _state, 0);
+            Engine.RunFrame();
+        }
+        Assert.Contains("tAwake", animator.triggers);
+        GameHost.NoErrors();
+    }
 }
