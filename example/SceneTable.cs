@@ -46,13 +46,26 @@ public static class SceneTable
         {
             level._wifeObject = null;
         }
-        else if (c is PlayerCtrl hero && hero.name == "Player")
+        else if (c is PlayerCtrl hero)
         {
             // the arrow prefab: tagged and with its collider, as the asset is
             hero._arrow = Engine.Asset("ArrowPrefab");
             hero._arrow.tag = "ARROW";
             hero._arrow.AddComponent<CapsuleCollider>().isTrigger = true;
             hero._arrow.GetComponent<ArrowCtrl>();
+        }
+        else if (c is PCSkinListMgr skinHeroes)
+        {
+            // a hero prefab a skin
+            skinHeroes._pcSkinPrefabArr = new GameObject[3];
+            for (int i = 0; i < skinHeroes._pcSkinPrefabArr.Length; i++)
+            {
+                GameObject skinHero = Engine.Asset("PCSkinPrefab" + i);
+                skinHero.AddComponent<Animator>();
+                skinHero.AddComponent<UnityEngine.AI.NavMeshAgent>();
+                skinHero.AddComponent<PlayerCtrl>();
+                skinHeroes._pcSkinPrefabArr[i] = skinHero;
+            }
         }
         else if (c is InGameUIMgr ui)
         {

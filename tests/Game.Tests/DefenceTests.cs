@@ -156,4 +156,25 @@ public class DefenceTests
         }
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void ASkinsAbilitiesAddArrowsAndShieldTheHeroOnce()
+    {
+        GameHost.StartToMainMenu();
+        DataMgr.Instance.AddSkinOpen(1);
+        DataMgr.Instance.SetSelectedSkinIdx(1);
+        InGameMgr level = EnterDefence(0, true);
+        Engine.RunSeconds(2.0f);
+        Assert.Equal(DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.Defence_firstArrow) + 5, level.GetHaveArrowCount());
+
+        GameHost.StartToMainMenu(true);
+        DataMgr.Instance.AddSkinOpen(2);
+        DataMgr.Instance.SetSelectedSkinIdx(2);
+        level = EnterDefence(0, true);
+        level.PlayerDamageForce(10.0f);
+        Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
+        level.PlayerDamageForce(10.0f);
+        Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
+        GameHost.NoErrors();
+    }
 }
