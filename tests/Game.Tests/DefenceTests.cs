@@ -177,4 +177,22 @@ public class DefenceTests
         Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
         GameHost.NoErrors();
     }
+
+    [Fact]
+    public void TheAutoAimAbilityTurnsTheShotToTheNearestMob()
+    {
+        InGameMgr level = EnterDefence(0);
+        Engine.RunSeconds(6.0f);
+        for (int idx = 0; idx < 3; idx++)
+        {
+            GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(idx);
+        }
+        Assert.True(level.GetSpecialEffectActive(SpecialEffectType.AutoAim));
+        NPCCtrl nearest = level.GetNPCCtrl(level.GetNpcIDNearestPC());
+        LevelContent.Shoot(1, 0);
+        PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
+        Vector3 toMob = nearest.GetPosition() - hero.transform.position;
+        Assert.Equal(MyUtil.Get2DAngleFromVectorXZ(toMob), hero.transform.eulerAngles.y, 0);
+        GameHost.NoErrors();
+    }
 }
