@@ -389,7 +389,32 @@ public class StoryLevelTests
 
         GameHost.Click("OnClickPenetrate");
         Assert.False(level.GetSkillActive(InGameMgr.SkillType.Penetrate));
+
+        float turn = AimTurn();
+        GameHost.Click("TouchDownDetailedAngleButton");
+        Assert.True(level.GetSkillActive(InGameMgr.SkillType.DetailedAngle));
+        Assert.True(AimTurn() < turn * 0.5f);
+        GameHost.Click("TouchUpDetailedAngleButton");
+        Assert.False(level.GetSkillActive(InGameMgr.SkillType.DetailedAngle));
         GameHost.NoErrors();
+    }
+
+    // how far the hero turns when the pulled joystick swings 45 degrees
+    static float AimTurn()
+    {
+        Transform hero = GameHost.Find<PlayerCtrl>().transform;
+        CnInputManager.isJoystickUIOn = true;
+        CnInputManager.SetAxis("Horizontal", 0);
+        CnInputManager.SetAxis("Vertical", -1);
+        Engine.RunSeconds(0.5f);
+        float before = hero.eulerAngles.y;
+        CnInputManager.SetAxis("Horizontal", 0.7f);
+        CnInputManager.SetAxis("Vertical", -0.7f);
+        Engine.RunSeconds(0.5f);
+        float turn = Mathf.Abs((hero.eulerAngles.y - before + 540.0f) % 360.0f - 180.0f);
+        CnInputManager.isJoystickUIOn = false;
+        Engine.RunSeconds(0.5f);
+        return turn;
     }
 
     [Fact]
@@ -490,6 +515,47 @@ public class StoryLevelTests
         spell.OnStateEnter(leader.GetComponent<Animator>(), new AnimatorStateInfo { length = 2.0f }, 0);
         Engine.RunSeconds(4.0f);
         Assert.False(dead._isDead);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void ALeaderOnPatrolTeleportsToItsNextPoint()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            NPCCtrl leader = LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 30), NPCCtrl.NPCLookType.Leader);
+            leader._eAwakePattern = NPCCtrl.NPCAwakePattern.Patrol;
+            leader._startPointObject = new GameObject("Start");
+            leader._startPointObject.transform.position = new Vector3(-4, 0, 30);
+            leader._startPointObject.AddComponent<TargetPointInfo>()._stayTime = 0.1f;
+            leader._endPointObject = new GameObject("End");
+            leader._endPointObject.transform.position = new Vector3(4, 0, 30);
+            leader._endPointObject.AddComponent<TargetPointInfo>();
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
+        Animator animator = npc.GetComponent<Animator>();
+        NPCState_Awake awake = new NPCState_Awake();
+        awake.OnStateEnter(animator, _state, 0);
+        for (int i = 0; i < 60 && !animator.triggers.Contains("tTeleport"); i++)
+        {
+            awake.OnStateUpdate(animator, _state, 0);
+            Engine.RunFrame();
+        }
+        Assert.Contains("tTeleport", animator.triggers);
+
+        NPCState_Teleport teleport = new NPCState_Teleport();
+        teleport.OnStateEnter(animator, _state, 0);
+        for (int i = 0; i < 300 && !animator.triggers.Contains("tTeleportEnd"); i++)
+        {
+            teleport.OnStateUpdate(animator, _state, 0);
+            Engine.RunFrame();
+        }
+        Assert.Contains("tTeleportEnd", animator.triggers);
+        Assert.True(Vector3.Distance(new Vector3(4, 0, 30), npc.GetPosition()) < 1.5f);
         GameHost.NoErrors();
     }
 
