@@ -48,11 +48,11 @@ public static class SceneTable
         }
         else if (c is PlayerCtrl hero)
         {
-            // the arrow prefab: tagged and with its collider, as the asset is
+            // the arrow prefab: tagged, with its collider and its model inside, as the asset is
             hero._arrow = Engine.Asset("ArrowPrefab");
             hero._arrow.tag = "ARROW";
             hero._arrow.AddComponent<CapsuleCollider>().isTrigger = true;
-            hero._arrow.GetComponent<ArrowCtrl>();
+            hero._arrow.GetComponent<ArrowCtrl>()._arrowModel.transform.SetParent(hero._arrow.transform);
         }
         else if (c is PCSkinListMgr skinHeroes)
         {

@@ -158,7 +158,7 @@ public class DefenceTests
     }
 
     [Fact]
-    public void ASkinsAbilitiesAddArrowsAndShieldTheHeroOnce()
+    public void ASkinsAbilitiesAddArrowsSpeedTheHeroUpAndShieldItOnce()
     {
         GameHost.StartToMainMenu();
         DataMgr.Instance.AddSkinOpen(1);
@@ -166,6 +166,8 @@ public class DefenceTests
         InGameMgr level = EnterDefence(0, true);
         Engine.RunSeconds(2.0f);
         Assert.Equal(DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.Defence_firstArrow) + 5, level.GetHaveArrowCount());
+        Animator hero = GameHost.Find<PlayerCtrl>().GetComponent<Animator>();
+        Assert.Equal(DataMgr.Instance.GetItemInfoValue1(1) / 100 + DataMgr.Instance.GetSkinMoveSpeed(1), (float)hero.parameters["fMoveSpeed"]);
 
         GameHost.StartToMainMenu(true);
         DataMgr.Instance.AddSkinOpen(2);
@@ -193,6 +195,101 @@ public class DefenceTests
         PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
         Vector3 toMob = nearest.GetPosition() - hero.transform.position;
         Assert.Equal(MyUtil.Get2DAngleFromVectorXZ(toMob), hero.transform.eulerAngles.y, 0);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void EquippedItemsFreezeHoldAndPushBackNearingMobsAndResetTheConcentrateCooldown()
+    {
+        GameHost.StartToMainMenu();
+        int[] items = { 0, 6, 7, 8 };
+        for (int slot = 0; slot < items.Length; slot++)
+        {
+            PluginMgr.Instance.AddItemCount(items[slot], 1);
+            DataMgr.Instance.SetItemSlotInfo(slot, items[slot]);
+        }
+        GameHost.ClearLevels(4);
+        InGameMgr level = EnterDefence(0, true);
+        GameHost.Click("OnClickConcentrate");
+        Engine.RunSeconds(12.0f);
+        Assert.True(level.NowSkillCooling(InGameMgr.SkillType.Concentrate));
+        for (int idx = 1; idx < 3; idx++)
+        {
+            GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(idx);
+        }
+        Assert.True(level.GetSpecialEffectActive(SpecialEffectType.FrostArea));
+        Assert.True(level.GetSpecialEffectActive(SpecialEffectType.DontMoveArea));
+
+        NPCCtrl mob = LiveMobs()[0];
+        Animator animator = mob.GetComponent<Animator>();
+        mob.transform.position = level.GetPlayerTransform().position + new Vector3(0, 0, 2.5f);
+        NPCState_Chase chase = new NPCState_Chase();
+        chase.OnStateEnter(animator, LevelContent.State, 0);
+        for (int i = 0; i < 600 && !mob._isDead; i++)
+        {
+            chase.OnStateUpdate(animator, LevelContent.State, 0);
+            Engine.RunFrame();
+        }
+        Assert.Equal(1, mob.GetDebufState(SpecialEffectType.DontMoveArea));
+        Assert.False(level.NowSkillCooling(InGameMgr.SkillType.Concentrate));
+        Assert.True(mob._isDead);
+        Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void TheLightningGemChargedByKillsRidesTheNextArrowAndStunsAMobNearItsTarget()
+    {
+        GameHost.StartToMainMenu();
+        PluginMgr.Instance.AddItemCount(5, 1);
+        DataMgr.Instance.SetItemSlotInfo(0, 5);
+        InGameMgr level = EnterDefence(0, true);
+        Engine.RunSeconds(6.0f);
+        for (int i = 0; i < 20 && level.GetCurrentAbilityNItemActiveCount(1) < 3; i++)
+        {
+            LevelContent.Hit(LevelContent.Shoot(0, -1)[0], LiveMobs()[0]);
+            Engine.RunSeconds(1.0f);
+        }
+        GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(1);
+        Assert.True(GameHost.Find<PlayerCtrl>().AddedLightningJem());
+
+        ArrowCtrl shot = LevelContent.Shoot(0, -1)[0];
+        NPCCtrl[] mobs = LiveMobs();
+        mobs[1].transform.position = mobs[0].GetPosition() + new Vector3(1, 0, 0);
+        // where the arrow meets the first mob, as the physics engine would have flown it
+        shot.transform.position = mobs[0]._headModel.transform.position - shot.transform.forward * 0.3f;
+        LevelContent.Hit(shot, mobs[0]);
+        Engine.RunSeconds(1.0f);
+        Assert.False(GameHost.Find<PlayerCtrl>().AddedLightningJem());
+        Assert.True(mobs[1].NowDamagePause());
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void AnEndThatRaisesTheRankChangesTheDefenceMedalOnTheMainMenu()
+    {
+        InGameMgr level = EnterDefence(0);
+        for (int i = 0; i < 400 && level.GetModeScore() < DataMgr.Instance.GetDefenceRankScore(1, 0); i++)
+        {
+            NPCCtrl[] mobs = LiveMobs();
+            ArrowCtrl[] shot = mobs.Length > 0 ? LevelContent.Shoot(0, -1) : new ArrowCtrl[0];
+            if (shot.Length > 0)
+            {
+                LevelContent.Hit(shot[0], mobs[0]);
+            }
+            Engine.RunSeconds(0.5f);
+        }
+        level.PlayerDamage();
+        Engine.RunSeconds(5.0f);
+        GameHost.Click("OnClickContinueCancel");
+        Engine.RunSeconds(3.0f);
+        Assert.Equal(1, DataMgr.Instance.GetDefenceRank(-1, 0));
+        GameHost.Click("OnClickEXITButton");
+        Engine.RunSeconds(4.0f);
+        Assert.Equal("scMainMenu", Engine.currentScene);
+        ModeMedalCtrl medal = GameHost.Find<MainMenuMgr>()._defenceMedal.GetComponent<ModeMedalCtrl>();
+        Assert.Same(medal._medalSprites[1], medal.GetComponent<UnityEngine.UI.Image>().sprite);
+        Assert.Equal(1, DataMgr.Instance.GetLastViewMainMenuDefenceRank(0));
         GameHost.NoErrors();
     }
 }

@@ -66,6 +66,17 @@ public static class GameHost
         Engine.RunFrame();
     }
 
+    // levels 0 to lastLevel cleared with three stars, their skills unlocked, saved
+    public static void ClearLevels(int lastLevel)
+    {
+        for (int i = 0; i <= lastLevel; i++)
+        {
+            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
+        }
+        DataMgr.Instance.CheckSkillLevel();
+        DataMgr.Instance.SaveAllGameData();
+    }
+
     public static T Find<T>() where T : Component
     {
         return Engine.FindAll<T>().First();

@@ -7,16 +7,6 @@ using Xunit;
 public class MainMenuModeTests
 {
     // a save with the first levels cleared on easy
-    static void ClearLevels(int lastLevel)
-    {
-        for (int i = 0; i <= lastLevel; i++)
-        {
-            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
-        }
-        DataMgr.Instance.CheckSkillLevel();
-        DataMgr.Instance.SaveAllGameData();
-    }
-
     [Fact]
     public void DefenceSetUpUnlocksChoosesDifficultyEquipsItemsByKindAndStarts()
     {
@@ -25,7 +15,7 @@ public class MainMenuModeTests
         GameHost.Click("OnClickDefenceMode");
         Assert.True(menu._defenceModeLockPopup.activeSelf);
 
-        ClearLevels(2);
+        GameHost.ClearLevels(2);
         for (int item = 0; item < 4; item++)
         {
             PluginMgr.Instance.AddItemCount(item, 1);
@@ -36,9 +26,9 @@ public class MainMenuModeTests
         GameHost.Click("OnClickDifficulty", 1);
         Assert.Equal(1, DataMgr.Instance.GetDefenceDifficulty());
 
-        // item 0 is used by hand: a passive slot refuses it and takes the passive item 1
+        // item 3 is used by hand: a passive slot refuses it and takes the passive item 1
         GameHost.Click("OnClickSlot", 0);
-        GameHost.Click("NoticeItemClicked", 0);
+        GameHost.Click("NoticeItemClicked", 3);
         Assert.Equal(-1, DataMgr.Instance.GetItemSlotInfo(0));
         GameHost.Click("NoticeItemClicked", 1);
         Assert.Equal(1, DataMgr.Instance.GetItemSlotInfo(0));
@@ -84,7 +74,7 @@ public class MainMenuModeTests
     public void TheSkillPageHasARowAnUnlockLevelAndOneChoiceARowSavedOnClose()
     {
         GameHost.StartToMainMenu();
-        ClearLevels(4);
+        GameHost.ClearLevels(4);
         GameHost.StartToMainMenu(true);
         GameHost.Click("OnClickSkillPageOpenButton");
         Engine.RunSeconds(1.0f);

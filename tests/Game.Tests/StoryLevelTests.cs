@@ -112,11 +112,7 @@ public class StoryLevelTests
     public void MultishotFiresItsArrowsAndPenetrateLetsThemThrough()
     {
         GameHost.StartToMainMenu();
-        for (int i = 0; i <= 3; i++)
-        {
-            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
-        }
-        DataMgr.Instance.CheckSkillLevel();
+        GameHost.ClearLevels(3);
         InGameMgr level = LevelContent.Enter(4, new Vector3(0, 0, 10), new Vector3(3, 0, 10));
         Assert.True(level.GetSkillActive(InGameMgr.SkillType.Penetrate));
         ArrowCtrl[] shot = LevelContent.Shoot(0, -1);
@@ -361,11 +357,7 @@ public class StoryLevelTests
     public void SkillsSlowTimeBendShotsAndTurnPenetrateOffWithTheirCooldowns()
     {
         GameHost.StartToMainMenu();
-        for (int i = 0; i <= 4; i++)
-        {
-            DataMgr.Instance.SetClearLevelData(i, 3, 20.0f, 0);
-        }
-        DataMgr.Instance.CheckSkillLevel();
+        GameHost.ClearLevels(4);
         InGameMgr level = LevelContent.Enter(4, new Vector3(0, 0, 10), new Vector3(3, 0, 10));
 
         GameHost.Click("OnClickConcentrate");
