@@ -238,11 +238,13 @@ public class DefenceTests
     }
 
     [Fact]
-    public void TheLightningGemChargedByKillsRidesTheNextArrowAndStunsAMobNearItsTarget()
+    public void TheLightningGemChargedByKillsRidesTheNextArrowAndStunsAMobNearItsTargetBesideTheExplosiveArrows()
     {
         GameHost.StartToMainMenu();
         PluginMgr.Instance.AddItemCount(5, 1);
         DataMgr.Instance.SetItemSlotInfo(0, 5);
+        PluginMgr.Instance.AddItemCount(3, 1);
+        DataMgr.Instance.SetItemSlotInfo(1, 3);
         InGameMgr level = EnterDefence(0, true);
         Engine.RunSeconds(6.0f);
         for (int i = 0; i < 20 && level.GetCurrentAbilityNItemActiveCount(1) < 3; i++)
@@ -252,6 +254,8 @@ public class DefenceTests
         }
         GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(1);
         Assert.True(GameHost.Find<PlayerCtrl>().AddedLightningJem());
+        GameHost.Find<InGameUIMgr>().OnClickAbilityNItemActiveButton(2);
+        Assert.True(level.GetSpecialEffectActive(SpecialEffectType.ExplosionArrow));
 
         ArrowCtrl shot = LevelContent.Shoot(0, -1)[0];
         NPCCtrl[] mobs = LiveMobs();
