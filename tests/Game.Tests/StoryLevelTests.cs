@@ -242,6 +242,19 @@ public class StoryLevelTests
     }
 
     [Fact]
+    public void ATutorialThatWaitsForOKIsNotEndedByATouch()
+    {
+        EnterLevel(1, new Vector3(0, 0, 10));
+        Assert.True(TutorialMgr.Instance.WaitOkButton());
+        GameHost.Click("OnClickScreen");
+        Engine.RunSeconds(1.0f);
+        Assert.True(TutorialMgr.Instance.InProgress());
+        GameHost.Click("OnClickOkButton");
+        Engine.RunSeconds(1.0f);
+        Assert.False(TutorialMgr.Instance.InProgress());
+    }
+
+    [Fact]
     public void AClearSavesItsReplayAndTheReplayFeedsTheRecordedControlsBack()
     {
         InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
