@@ -258,6 +258,7 @@ public class DefenceTests
         Assert.True(level.GetSpecialEffectActive(SpecialEffectType.ExplosionArrow));
 
         ArrowCtrl shot = LevelContent.Shoot(0, -1)[0];
+        Engine.RunFrame();
         NPCCtrl[] mobs = LiveMobs();
         mobs[1].transform.position = mobs[0].GetPosition() + new Vector3(1, 0, 0);
         // where the arrow meets the first mob, as the physics engine would have flown it

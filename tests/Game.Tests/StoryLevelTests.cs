@@ -329,6 +329,87 @@ public class StoryLevelTests
     }
 
     [Fact]
+    public void AStoneNPCKeepsEveryArrowAndAnExplosiveOneBlowsUpItsNeighbour()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Stone;
+            LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 14))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Explosion;
+            LevelContent.PlaceNPC(mgr, new Vector3(6, 0, 14));
+            LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 14));
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        InGameMgr level = InGameMgr.instance;
+        NPCCtrl stone = level.GetNPCCtrl(0);
+        ArrowCtrl first = LevelContent.Shoot(0, -1)[0];
+        LevelContent.Hit(first, stone);
+        ArrowCtrl second = LevelContent.Shoot(0, -1)[0];
+        LevelContent.Hit(second, stone);
+        Assert.True(stone._isDead);
+        Assert.True(first.IsHold() && second.IsHold());
+
+        NPCCtrl bomb = level.GetNPCCtrl(1);
+        Animator animator = bomb.GetComponent<Animator>();
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], bomb);
+        Engine.RunSeconds(1.0f);
+        Assert.Contains("tPreExplosion", animator.triggers);
+        NPCState_PreExplosion explosion = new NPCState_PreExplosion();
+        explosion.OnStateEnter(animator, _state, 0);
+        explosion.OnStateExit(animator, _state, 0);
+        Assert.True(level.GetNPCCtrl(2)._isDead);
+        Assert.False(level.GetNPCCtrl(3)._isDead);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void AHornTurnsTheFirstFrontalArrowAndTheNextOneKills()
+    {
+        GameHost.StartToMainMenu();
+        SceneTable.levelContent = mgr =>
+        {
+            // the horn: a V before the face, its tips at the sides of the head
+            NPCCtrl big = LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10), NPCCtrl.NPCLookType.Big, 180.0f);
+            big._lookTypeEffect = new GameObject("Horn");
+            big._lookTypeEffect.AddComponent<SphereCollider>();
+            HornCtrl horn = big._lookTypeEffect.AddComponent<HornCtrl>();
+            horn._npcObject = big.gameObject;
+            horn._rightPoint = Point(0.5f, 9.8f);
+            horn._leftPoint = Point(-0.5f, 9.8f);
+            horn._rightFPoint = Point(0.0f, 9.3f);
+            horn._leftFPoint = Point(0.0f, 9.3f);
+        };
+        DataMgr.Instance.SetCurrentLevel(2);
+        Engine.LoadScene("scStage_3");
+        Engine.RunSeconds(1.0f);
+        NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
+        LevelContent.Hit(ShotAtHead(npc), npc);
+        Assert.False(npc._isDead);
+        Assert.Equal(HornCtrl.HornState.Broken, npc._lookTypeEffect.GetComponent<HornCtrl>().GetState());
+        LevelContent.Hit(ShotAtHead(npc), npc);
+        Assert.True(npc._isDead);
+        GameHost.NoErrors();
+    }
+
+    static GameObject Point(float x, float z)
+    {
+        GameObject point = new GameObject("HornPoint");
+        point.transform.position = new Vector3(x, 1.7f, z);
+        return point;
+    }
+
+    // an arrow shot a little right of the centre, where the physics engine would have flown it
+    static ArrowCtrl ShotAtHead(NPCCtrl npc)
+    {
+        ArrowCtrl shot = LevelContent.Shoot(0, -1)[0];
+        Engine.RunFrame();
+        shot.transform.position = npc._headModel.transform.position + new Vector3(0.1f, 0, 0);
+        return shot;
+    }
+
+    [Fact]
     public void AnNPCThatSeesTheHeroChasesItAndItsAttackKillsIt()
     {
         GameHost.StartToMainMenu();
