@@ -604,33 +604,62 @@ public class StoryLevelTests
         GameHost.NoErrors();
     }
 
-    [Fact]
-    public void ALeaderOnPatrolTeleportsToItsNextPoint()
+    // an NPC that patrols between two points, out of the hero's sight
+    static NPCCtrl EnterWithPatrol(NPCCtrl.NPCLookType look)
     {
         GameHost.StartToMainMenu();
         SceneTable.levelContent = mgr =>
         {
-            NPCCtrl leader = LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 30), NPCCtrl.NPCLookType.Leader);
-            leader._eAwakePattern = NPCCtrl.NPCAwakePattern.Patrol;
-            leader._startPointObject = new GameObject("Start");
-            leader._startPointObject.transform.position = new Vector3(-4, 0, 30);
-            leader._startPointObject.AddComponent<TargetPointInfo>()._stayTime = 0.1f;
-            leader._endPointObject = new GameObject("End");
-            leader._endPointObject.transform.position = new Vector3(4, 0, 30);
-            leader._endPointObject.AddComponent<TargetPointInfo>();
+            NPCCtrl npc = LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 30), look);
+            npc._eAwakePattern = NPCCtrl.NPCAwakePattern.Patrol;
+            npc._startPointObject = new GameObject("Start");
+            npc._startPointObject.transform.position = new Vector3(-4, 0, 30);
+            npc._startPointObject.AddComponent<TargetPointInfo>()._stayTime = 0.1f;
+            npc._endPointObject = new GameObject("End");
+            npc._endPointObject.transform.position = new Vector3(4, 0, 30);
+            npc._endPointObject.AddComponent<TargetPointInfo>()._stayTime = 2.0f;
         };
         DataMgr.Instance.SetCurrentLevel(2);
         Engine.LoadScene("scStage_3");
         Engine.RunSeconds(1.0f);
-        NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
+        return InGameMgr.instance.GetNPCCtrl(0);
+    }
+
+    static void AwakeUntil(NPCState_Awake awake, NPCCtrl npc, System.Func<bool> done)
+    {
+        for (int i = 0; i < 1200 && !done(); i++)
+        {
+            awake.OnStateUpdate(npc.GetComponent<Animator>(), _state, 0);
+            Engine.RunFrame();
+        }
+    }
+
+    [Fact]
+    public void ANPCOnPatrolWalksToItsPointSweepsAroundThereAndWalksBack()
+    {
+        NPCCtrl npc = EnterWithPatrol(NPCCtrl.NPCLookType.Normal);
+        NPCState_Awake awake = new NPCState_Awake();
+        awake.OnStateEnter(npc.GetComponent<Animator>(), _state, 0);
+        Vector3 end = new Vector3(4, 0, 30);
+        AwakeUntil(awake, npc, () => Vector3.Distance(end, npc.GetPosition()) < 0.05f);
+        Assert.True(Vector3.Distance(end, npc.GetPosition()) < 0.05f);
+        float yaw = npc.transform.eulerAngles.y;
+        AwakeUntil(awake, npc, () => Mathf.Abs(npc.transform.eulerAngles.y - yaw) > 10.0f);
+        Assert.True(Mathf.Abs(npc.transform.eulerAngles.y - yaw) > 10.0f);
+        AwakeUntil(awake, npc, () => npc.GetPosition().x < 0.0f);
+        Assert.True(npc.GetPosition().x < 0.0f);
+        GameHost.NoErrors();
+    }
+
+    [Fact]
+    public void ALeaderOnPatrolTeleportsToItsNextPoint()
+    {
+        GameHost.StartToMainMenu();
+        NPCCtrl npc = EnterWithPatrol(NPCCtrl.NPCLookType.Leader);
         Animator animator = npc.GetComponent<Animator>();
         NPCState_Awake awake = new NPCState_Awake();
         awake.OnStateEnter(animator, _state, 0);
-        for (int i = 0; i < 60 && !animator.triggers.Contains("tTeleport"); i++)
-        {
-            awake.OnStateUpdate(animator, _state, 0);
-            Engine.RunFrame();
-        }
+        AwakeUntil(awake, npc, () => animator.triggers.Contains("tTeleport"));
         Assert.Contains("tTeleport", animator.triggers);
 
         NPCState_Teleport teleport = new NPCState_Teleport();
