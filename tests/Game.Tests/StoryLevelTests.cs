@@ -41,11 +41,17 @@ public static class LevelContent
     // a level with NPCs at these places, entered from the main menu
     public static InGameMgr Enter(int level, params Vector3[] npcs)
     {
-        SceneTable.levelContent = mgr =>
+        return Enter(level, mgr =>
         {
             foreach (Vector3 p in npcs)
                 PlaceNPC(mgr, p);
-        };
+        });
+    }
+
+    // a level holding what content places in it, entered from the main menu
+    public static InGameMgr Enter(int level, System.Action<InGameMgr> content)
+    {
+        SceneTable.levelContent = content;
         DataMgr.Instance.SetCurrentLevel(level);
         Engine.LoadScene(DataMgr.Instance.GetInGameSceneName());
         Engine.RunSeconds(1.0f);
@@ -285,16 +291,12 @@ public class StoryLevelTests
     public void ArrowsKillByNPCTypeStickInOrBounceOffSceneryAndWallsDestroyThem()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        InGameMgr level = LevelContent.Enter(2, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
             LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10), NPCCtrl.NPCLookType.Small);
             LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 10));
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
-        InGameMgr level = InGameMgr.instance;
+        });
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(1));
         Assert.True(level.GetNPCCtrl(0)._isDead);
@@ -332,17 +334,13 @@ public class StoryLevelTests
     public void AStoneNPCKeepsEveryArrowAndAnExplosiveOneBlowsUpItsNeighbour()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        InGameMgr level = LevelContent.Enter(2, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Stone;
             LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 14))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Explosion;
             LevelContent.PlaceNPC(mgr, new Vector3(6, 0, 14));
             LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 14));
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
-        InGameMgr level = InGameMgr.instance;
+        });
         NPCCtrl stone = level.GetNPCCtrl(0);
         ArrowCtrl first = LevelContent.Shoot(0, -1)[0];
         LevelContent.Hit(first, stone);
@@ -368,7 +366,7 @@ public class StoryLevelTests
     public void AHornTurnsTheFirstFrontalArrowAndTheNextOneKills()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        LevelContent.Enter(2, mgr =>
         {
             // the horn: a V before the face, its tips at the sides of the head
             NPCCtrl big = LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10), NPCCtrl.NPCLookType.Big, 180.0f);
@@ -380,10 +378,7 @@ public class StoryLevelTests
             horn._leftPoint = Point(-0.5f, 9.8f);
             horn._rightFPoint = Point(0.0f, 9.3f);
             horn._leftFPoint = Point(0.0f, 9.3f);
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        });
         NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
         LevelContent.Hit(ShotAtHead(npc), npc);
         Assert.False(npc._isDead);
@@ -413,10 +408,7 @@ public class StoryLevelTests
     public void AnNPCThatSeesTheHeroChasesItAndItsAttackKillsIt()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 8), NPCCtrl.NPCLookType.Normal, 180.0f);
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        LevelContent.Enter(2, mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 8), NPCCtrl.NPCLookType.Normal, 180.0f));
         NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
         Animator animator = npc.GetComponent<Animator>();
 
@@ -507,16 +499,12 @@ public class StoryLevelTests
     public void GoldMobsPayFieldGoldFarKillsAreAchievedGoldDoublesByAdAndTheReviewPopupComesAtItsLevel()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        int review = DataMgr.Instance.GetGameSettingData((int)DataMgr.GameSettingData.LastLevelForShowReviewPopup);
+        InGameMgr level = LevelContent.Enter(review, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._isGoldType = true;
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 25));
-        };
-        int review = DataMgr.Instance.GetGameSettingData((int)DataMgr.GameSettingData.LastLevelForShowReviewPopup);
-        DataMgr.Instance.SetCurrentLevel(review);
-        Engine.LoadScene(DataMgr.Instance.GetInGameSceneName());
-        Engine.RunSeconds(1.0f);
-        InGameMgr level = InGameMgr.instance;
+        });
         int gold = PluginMgr.Instance.GetGoldSum();
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(1.0f);
@@ -547,14 +535,11 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         PluginMgr.Instance.AddItemCount(1, 1);
         DataMgr.Instance.SetItemSlotInfo(0, 1);
-        SceneTable.levelContent = mgr =>
+        LevelContent.Enter(2, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
             LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 10))._startState = NPCCtrl.NPCState.Die;
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        });
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(1));
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
@@ -585,14 +570,11 @@ public class StoryLevelTests
     public void ALeaderCastsAndRaisesADeadNPC()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        LevelContent.Enter(2, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
             LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 14), NPCCtrl.NPCLookType.Leader)._npcResponse = NPCCtrl.NPCResponse.Resurrection;
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        });
         NPCCtrl dead = InGameMgr.instance.GetNPCCtrl(0);
         NPCCtrl leader = InGameMgr.instance.GetNPCCtrl(1);
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], dead);
@@ -608,7 +590,7 @@ public class StoryLevelTests
     static NPCCtrl EnterWithPatrol(NPCCtrl.NPCLookType look)
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        LevelContent.Enter(2, mgr =>
         {
             NPCCtrl npc = LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 30), look);
             npc._eAwakePattern = NPCCtrl.NPCAwakePattern.Patrol;
@@ -618,10 +600,7 @@ public class StoryLevelTests
             npc._endPointObject = new GameObject("End");
             npc._endPointObject.transform.position = new Vector3(4, 0, 30);
             npc._endPointObject.AddComponent<TargetPointInfo>()._stayTime = 2.0f;
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        });
         return InGameMgr.instance.GetNPCCtrl(0);
     }
 
@@ -654,7 +633,6 @@ public class StoryLevelTests
     [Fact]
     public void ALeaderOnPatrolTeleportsToItsNextPoint()
     {
-        GameHost.StartToMainMenu();
         NPCCtrl npc = EnterWithPatrol(NPCCtrl.NPCLookType.Leader);
         Animator animator = npc.GetComponent<Animator>();
         NPCState_Awake awake = new NPCState_Awake();
@@ -678,16 +656,13 @@ public class StoryLevelTests
     public void ADeathHeardByAnotherNPCMakesItThinkThenGoToTheBody()
     {
         GameHost.StartToMainMenu();
-        SceneTable.levelContent = mgr =>
+        LevelContent.Enter(2, mgr =>
         {
             LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
             NPCCtrl listener = LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 16));
             listener._npcSense = NPCCtrl.NPCSense.Hearing;
             listener._npcResponse = NPCCtrl.NPCResponse.Go;
-        };
-        DataMgr.Instance.SetCurrentLevel(2);
-        Engine.LoadScene("scStage_3");
-        Engine.RunSeconds(1.0f);
+        });
         NPCCtrl listener = InGameMgr.instance.GetNPCCtrl(1);
         Animator animator = listener.GetComponent<Animator>();
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
