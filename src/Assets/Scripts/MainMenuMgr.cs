@@ -1484,18 +1484,19 @@ public class MainMenuMgr : MonoBehaviour {
 
 	public string GetIAPPopupResultString(bool success, int idx, string msg) {
 		_uiTextBuilder.Remove(0, _uiTextBuilder.Length);
+		string productName = idx == DataMgr.Instance.GetRemoveAdsShopIdx() || DataMgr.Instance.isAllOpenSkillID(idx) ? DataMgr.Instance.GetIAPNameText(idx) : DataMgr.Instance.GetSkinNameText(idx);
 
 		if(success == false) {
 			_uiTextBuilder.AppendFormat(
 				DataMgr.Instance._multiLangMgr.GetString(30032),
-				idx == DataMgr.Instance.GetRemoveAdsShopIdx() || DataMgr.Instance.isAllOpenSkillID(idx) ? DataMgr.Instance.GetIAPNameText(idx) : DataMgr.Instance.GetSkinNameText(idx),
+				productName,
 				msg
 			);
 		}
 		else {
 			_uiTextBuilder.AppendFormat(
 				DataMgr.Instance._multiLangMgr.GetString(30031),
-				idx == DataMgr.Instance.GetRemoveAdsShopIdx() || DataMgr.Instance.isAllOpenSkillID(idx) ? DataMgr.Instance.GetIAPNameText(idx) : DataMgr.Instance.GetSkinNameText(idx)
+				productName
 			);
 		}
 		

@@ -364,7 +364,7 @@ public class InGameMgr : MonoBehaviour
             case InGameMode.Story:
                 
                 this._currentLevel = DataMgr.Instance.GetCurrentLevel();
-                this._haveArrowCount.SetValue(DataMgr.Instance.GetMaxArrowCountInLevel(this._currentLevel, DataMgr.Instance._replayDataMgr.NowReplaying() ? DataMgr.Instance._replayDataMgr.NowLoadedDifficulty() : DataMgr.Instance.GetCurrentDifficulty()));
+                this._haveArrowCount.SetValue(this.GetMaxArrowCount());
                 this._beforeBestRecord.useArrow = DataMgr.Instance.GetUseArrow(this._currentLevel, DataMgr.Instance.GetCurrentDifficulty());
                 this._beforeBestRecord.clearTime = DataMgr.Instance.GetClearTime(this._currentLevel, DataMgr.Instance.GetCurrentDifficulty());
                 break;
