@@ -208,7 +208,7 @@ public class DataMgr
         _fileSaveData.LoadAllData();
         _replayDataMgr = new ReplayDataMgr(_arrLevelInfo.Length);
 
-        _currentLevel = Mathf.Max(0, GetLastClearLevel() + 1 > _maxLevel ? _maxLevel : GetLastClearLevel() + 1);
+        _currentLevel = System.Math.Clamp(GetLastClearLevel() + 1, 0, _maxLevel);
         CheckSkillLevel();
         _isLoaded = true;
     }
@@ -605,14 +605,16 @@ public class DataMgr
     // the rank of a total score; -1: of the saved total
     public int GetStoryRank(int score = -1)
     {
-        if (score == -1)
-        {
-            score = GetTotalScore(0);
-        }
+        return RankOfScore(_arrStoryRankScore, score == -1 ? GetTotalScore(0) : score);
+    }
+
+    // the highest rank whose score the score reaches
+    static int RankOfScore(SInt[] rankScores, int score)
+    {
         int rank = 0;
-        for (int i = 0; i < _arrStoryRankScore.Length; i++)
+        for (int i = 0; i < rankScores.Length; i++)
         {
-            if (score >= _arrStoryRankScore[i].GetValue())
+            if (score >= rankScores[i].GetValue())
             {
                 rank = i;
             }
@@ -633,19 +635,7 @@ public class DataMgr
     // the rank of a defence score at a level; -1: of the saved best
     public int GetDefenceRank(int score, int level)
     {
-        if (score == -1)
-        {
-            score = GetDefenceLevelScore(level);
-        }
-        int rank = 0;
-        for (int i = 0; i < _arrDefenceRankScore[level].Length; i++)
-        {
-            if (score >= _arrDefenceRankScore[level][i].GetValue())
-            {
-                rank = i;
-            }
-        }
-        return rank;
+        return RankOfScore(_arrDefenceRankScore[level], score == -1 ? GetDefenceLevelScore(level) : score);
     }
 
     public int GetDefenceMobScore(int mobType)
