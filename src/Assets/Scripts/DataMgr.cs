@@ -83,7 +83,8 @@ public class DataMgr
     const int _skillTypeCount = (int)InGameMgr.SkillType.EndIdx;
     const int _defenceLevelCount = 2;                   // normal, hard
     const int _starMax = 3;
-    const int _noAdsBought = 777;                       // FileSaveData keeps 333 until bought
+    const int _notBought = 333;                         // what FileSaveData keeps until bought
+    const int _noAdsBought = 777;
     const int _allSkillOpenBought = 777;
     const float _hardSpeedRatio = 1.3f;
     const float _skillActiveDelayTime = 0.3f;           // the slow motion's ease in and out
@@ -1070,7 +1071,7 @@ public class DataMgr
 
     public void SetAllSkillOpen(bool open)
     {
-        _fileSaveData.SetAllSkilOpen(open ? _allSkillOpenBought : 333);
+        _fileSaveData.SetAllSkilOpen(open ? _allSkillOpenBought : _notBought);
         SaveOption();
         CheckSkillLevel();
     }
@@ -1420,7 +1421,7 @@ public class DataMgr
 
     public void SetNoAds(bool noAds)
     {
-        _fileSaveData.SetNoAds(noAds ? _noAdsBought : 333);
+        _fileSaveData.SetNoAds(noAds ? _noAdsBought : _notBought);
         SaveOption();
     }
 
@@ -1436,7 +1437,7 @@ public class DataMgr
 
     public string GetGoldPackGameId(int idx)
     {
-        return _arrIAPItem[_goldPackList[idx]].ingameProductID;
+        return GetGoldPackID(idx);
     }
 
     public string GetGoldPackName(int idx)

@@ -196,9 +196,7 @@ public class PluginMgr
 
     public void UseGold(int gold)
     {
-        _gold -= gold;
-        SaveWallet();
-        SaveNPCloudData(SaveCloudType.Option);
+        AddGold(-gold);
     }
 
     public int GetItemCountSum(int itemIdx)
