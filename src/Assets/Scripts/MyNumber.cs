@@ -13,10 +13,8 @@ public class MyNumber : MonoBehaviour
     int _multiply;
     bool _changing;
     bool _pause;
-    float _value;
-    int _targetNumber;
-    float _speed;
     float _delay;
+    MyUtil.ChangeValueWithSpeedInfo _countInfo;
     Action _NoticeNumberChangeEnd;
 
     public int GetNumber()
@@ -53,16 +51,13 @@ public class MyNumber : MonoBehaviour
     // counts toward the target at a speed (numbers a second), within the max time when one is given
     public void SetChangeTargetNumber(int target, float speed, float maxTime = 0.0f, float delay = 0.0f)
     {
-        if (!_changing)
-        {
-            _value = _number;
-        }
-        _targetNumber = target;
-        _speed = Mathf.Abs(speed);
+        float current = _changing ? _countInfo._currentV : _number;
+        speed = Mathf.Abs(speed);
         if (maxTime > 0.0f)
         {
-            _speed = Math.Max(_speed, Mathf.Abs(target - _value) / maxTime);
+            speed = Math.Max(speed, Mathf.Abs(target - current) / maxTime);
         }
+        MyUtil.InitValueWithSpeed(ref _countInfo, current, target, speed);
         _delay = delay;
         _pause = false;
         _changing = true;
@@ -89,17 +84,10 @@ public class MyNumber : MonoBehaviour
             _delay -= Time.deltaTime;
             return;
         }
-        float step = _speed * Time.deltaTime;
-        if (Mathf.Abs(_targetNumber - _value) <= step)
-        {
-            _value = _targetNumber;
-            _changing = false;
-        }
-        else
-        {
-            _value += _targetNumber > _value ? step : -step;
-        }
-        _number = _targetNumber > _value ? (int)Math.Floor(_value) : (int)Math.Ceiling(_value);
+        MyUtil.UpdateValueWithSpeed(ref _countInfo, Time.deltaTime);
+        _changing = _countInfo._isChanging;
+        float value = _countInfo._currentV;
+        _number = _countInfo._targetV > value ? (int)Math.Floor(value) : (int)Math.Ceiling(value);
         Show();
         if (!_changing && _NoticeNumberChangeEnd != null)
         {

@@ -107,12 +107,7 @@ public class UIMovingCtrl : MonoBehaviour
     {
         if (_targetPosition == null || _targetPosition.Length <= idx)
         {
-            Vector3[] positions = new Vector3[idx + 1];
-            for (int i = 0; _targetPosition != null && i < _targetPosition.Length; i++)
-            {
-                positions[i] = _targetPosition[i];
-            }
-            _targetPosition = positions;
+            Array.Resize(ref _targetPosition, idx + 1);
         }
         _targetPosition[idx] = position;
     }
@@ -179,9 +174,7 @@ public class UIMovingCtrl : MonoBehaviour
         if (idx == ScaleAniType.Bouncing)
         {
             _bounceBase = current;
-            MyUtil.InitValueWithTimeRatio(ref _scaleInfo, 0.0f, 1.0f, _scaleTime, delay, 0.0f, 0.0f);
-            _scaleInfo._elasticRatio = elasticRatio;
-            _scaleInfo._elasticTiming = elasticTiming;
+            MyUtil.InitValueWithTimeRatio(ref _scaleInfo, 0.0f, 1.0f, _scaleTime, delay, elasticRatio, elasticTiming);
             return;
         }
         _currentScale = idx;
