@@ -6,7 +6,8 @@ using UnityEngine.UI;
 
 //----------------------------------------
 //  The start: loads the title scene and runs frames; each line read names a button handler (and its
-//  argument) delivered to the scene as that button's click; prints the scene changes and the texts
+//  argument), and may name the object it presses first ("LevelButton2: OnClickButton"), delivered to
+//  the scene as that button's click; prints the scene changes and the texts
 //  on the screen. With no input it plays the title through to the main menu.
 //----------------------------------------
 public static class Program
@@ -20,12 +21,6 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        SceneTable.Install();
-        Engine.sceneLoaded += scene => Console.WriteLine("== scene " + scene);
-        Engine.LoadScene(SceneTable.Title);
-        Engine.RunSeconds(_settleSeconds);
-        PrintScreen();
-
         List<string> lines = new List<string>();
         if (Console.IsInputRedirected)
         {
@@ -38,15 +33,25 @@ public static class Program
                 }
             }
         }
-        if (lines.Count == 0)
-        {
-            lines.AddRange(_defaultInput);
-        }
+        return Play(lines.Count == 0 ? _defaultInput : lines);
+    }
+
+    // the title, then each line as a click; 0 when the game logged no error
+    public static int Play(IEnumerable<string> lines)
+    {
+        SceneTable.Install();
+        Engine.sceneLoaded += scene => Console.WriteLine("== scene " + scene);
+        Engine.LoadScene(SceneTable.Title);
+        Engine.RunSeconds(_settleSeconds);
+        PrintScreen();
 
         foreach (string line in lines)
         {
-            string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            int count = Engine.Click(parts[0], parts.Skip(1).ToArray());
+            // "Target: Handler args" presses the object named Target only
+            int colon = line.IndexOf(':');
+            string target = colon < 0 ? null : line.Substring(0, colon).Trim();
+            string[] parts = line.Substring(colon + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int count = Engine.ClickNamed(target, parts[0], parts.Skip(1).ToArray());
             Console.WriteLine("> " + line + (count == 0 ? " (nothing took it)" : ""));
             Engine.RunSeconds(_settleSeconds);
             PrintScreen();

@@ -15,6 +15,13 @@ public static class SceneTable
 
     const int _spriteListLength = 32;
 
+    // the look of each defence mob type (DefenceMgr.DefenceMobType)
+    static readonly NPCCtrl.NPCLookType[] _mobLooks =
+    {
+        NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Small, NPCCtrl.NPCLookType.Big, NPCCtrl.NPCLookType.Leader,
+        NPCCtrl.NPCLookType.Leader, NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Stone,
+    };
+
     public static void Install()
     {
         Engine.sceneBuilder = Build;
@@ -32,10 +39,23 @@ public static class SceneTable
         }
         else if (c is MainMenuMgr menu)
         {
+            Hide(menu, "_menuPopup", "_replayListPopup", "_storyRankListPopup", "_defenceRankListPopup", "_difficultyHardInfoPopup",
+                "_difficultyEasyInfoPopup", "_dailyRewardPopup", "_googleFestivalPopup", "_googleFestivalPopup_Limit", "_cloudSyncPopup",
+                "_skillOptionBG", "_checkGoldUsePopup", "_purchaseResutlPopup", "_skinBuyEventPopup", "_skinAbilityInfoPopup", "_creditPanel");
             menu._defenceModeLockPopup.transform.localScale = Vector3.zero;
+            // the game-centre buttons slide out from behind the screen's edge (x = 0) to where they stand
+            ((RectTransform)menu._leaderBoardButton.transform).anchoredPosition3D = new Vector3(-150, 0, 0);
+            ((RectTransform)menu._achievementButton.transform).anchoredPosition3D = new Vector3(-300, 0, 0);
             menu._gamePlayInfoCtrlObject.GetComponent<GamePlayInfoCtrl>();
             menu._skillOptionPopup.GetComponent<SkillButtonOptionCtrl>();
             menu._dailyRewardPopup.GetComponent<DailyRewardPopupCtrl>();
+        }
+        else if (c is EndingCtrl ending)
+        {
+            // the credits scroll up from below the screen to above it
+            UIMovingCtrl credits = ending._movingPanel.GetComponent<UIMovingCtrl>();
+            credits._targetPosition = new[] { new Vector3(0, -1500, 0), new Vector3(0, 1500, 0) };
+            credits._movingTime = 8.0f;
         }
         else if (c is ButtonScrollAreaMgr list)
         {
@@ -69,8 +89,13 @@ public static class SceneTable
         }
         else if (c is InGameUIMgr ui)
         {
+            Hide(ui, "_optionSubPopup", "_skillButtonSettingPopup", "_skillBentShotRight");
             Engine.Placeholders(ui, "_abilityNItemUseButton", 3);
             Engine.Placeholders(ui, "_abilityNItemIconObject", 3);
+        }
+        else if (c is ReviewPopupCtrl review)
+        {
+            Hide(review, "_ratingPopup", "_feedbackPopup");
         }
         else if (c is TutorialUI tutorial)
         {
@@ -101,6 +126,74 @@ public static class SceneTable
             {
                 f.SetValue(c, Enumerable.Range(0, _spriteListLength).Select(i => new Sprite()).ToArray());
             }
+        }
+    }
+
+    // what the scene holds hidden until the code shows it
+    static void Hide(Component c, params string[] fields)
+    {
+        foreach (string field in fields)
+        {
+            ((GameObject)c.GetType().GetField(field).GetValue(c)).SetActive(false);
+        }
+    }
+
+    // an NPC as a level or a prefab holds it: its head collider and its sight; make gives each object
+    static NPCCtrl NPC(System.Func<string, GameObject> make, NPCCtrl.NPCLookType look)
+    {
+        GameObject npc = make("NPC");
+        npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
+        npc.AddComponent<Animator>();
+        NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
+        ctrl._npcLookType = look;
+        Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
+        GameObject head = make("Head");
+        head.transform.SetParent(npc.transform);
+        head.transform.localPosition = new Vector3(0, 1.7f, 0);
+        head.AddComponent<Rigidbody>();
+        head.AddComponent<SphereCollider>().isTrigger = true;
+        head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = npc;
+        ctrl._headModel = head;
+        GameObject sight = make("LineOfSight");
+        sight.transform.SetParent(npc.transform);
+        sight.AddComponent<LineOfSight>();
+        return ctrl;
+    }
+
+    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal, float yaw = 0.0f)
+    {
+        NPCCtrl ctrl = NPC(name => new GameObject(name), look);
+        ctrl.transform.SetParent(level._npcGroup.transform);
+        ctrl.transform.position = position;
+        ctrl.transform.rotation = Quaternion.Euler(0, yaw, 0);
+        return ctrl;
+    }
+
+    // a defence mob's prefab, one a DefenceMobType, with the look of its type and its body materials
+    static GameObject MobPrefab(int type)
+    {
+        NPCCtrl ctrl = NPC(Engine.Asset, _mobLooks[type]);
+        ctrl._bodyMaterial = new[] { new Material(), new Material() };
+        return ctrl.gameObject;
+    }
+
+    // what a level holds where no content is given: one NPC, or one target rod with its board, in front of the hero
+    static void DefaultContent(InGameMgr level)
+    {
+        if (level._eInGameMode == InGameMgr.InGameMode.Story)
+        {
+            PlaceNPC(level, new Vector3(0, 0, 10));
+        }
+        else if (level._eInGameMode == InGameMgr.InGameMode.TargetRange)
+        {
+            TargetCtrl target = Root("Target", typeof(TargetCtrl)).GetComponent<TargetCtrl>();
+            target.transform.position = new Vector3(0, 0, 10);
+            target.transform.rotation = Quaternion.Euler(0, 180, 0);
+            target._targetRodPivot = Root("TargetRod", typeof(Animator), typeof(TargetRodCtrl));
+            target._targetRodPivot.transform.SetParent(target.transform);
+            GameObject board = Root("Board", typeof(TargetBoardCtrl));
+            board.AddComponent<Collider>().isTrigger = true;
+            board.transform.SetParent(target._targetRodPivot.transform);
         }
     }
 
@@ -150,12 +243,13 @@ public static class SceneTable
             defence._mobGenLeft.transform.position = new Vector3(-15, 0, 5);
             defence._mobGenRight = Root("MobGenRight");
             defence._mobGenRight.transform.position = new Vector3(15, 0, 27);
+            defence._mobPrefab = Enumerable.Range(0, _mobLooks.Length).Select(MobPrefab).ToArray();
         }
         else if (mode == InGameMgr.InGameMode.TargetRange)
         {
             Root("TargetRangeMgr", typeof(TargetRangeMgr));
         }
-        levelContent?.Invoke(level);
+        (levelContent ?? DefaultContent)(level);
         Root("InGameUIMgr", typeof(UnityEngine.UI.CanvasScaler), typeof(InGameUIMgr));
     }
 
@@ -179,7 +273,7 @@ public static class SceneTable
                 LevelButtonScrollPanel levels = Root("LevelList", typeof(LevelButtonScrollPanel)).GetComponent<LevelButtonScrollPanel>();
                 levels._scrollRectObject = Sized(Root("LevelScroll"), 1000, 300);
                 levels._firstButton = Sized(Root("LevelButton", typeof(MainMenuLevelButton)), 200, 200);
-                levels._buttonPrefab = Sized(Engine.Asset("LevelButtonPrefab"), 200, 200);
+                levels._buttonPrefab = Sized(Engine.Asset("LevelButton"), 200, 200);
                 levels._buttonPrefab.AddComponent<MainMenuLevelButton>();
                 break;
             case "scEnding":

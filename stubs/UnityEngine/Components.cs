@@ -59,12 +59,15 @@ namespace UnityEngine
         public float pitch = 1.0f;
         public float volume = 1.0f;
         bool _playing;
+        float _from;
+        float _left;
 
-        public bool isPlaying { get { return _playing; } }
-        public void Play() { _playing = true; }
+        // a clip that doesn't loop ends after its length
+        public bool isPlaying { get { return _playing && (loop || Engine.time - _from < _left); } }
+        public void Play() { _playing = clip != null; _from = Engine.time; _left = clip != null ? clip.length : 0.0f; }
         public void Stop() { _playing = false; }
-        public void Pause() { _playing = false; }
-        public void UnPause() { _playing = clip != null; }
+        public void Pause() { if (_playing) _left -= Engine.time - _from; _playing = false; }
+        public void UnPause() { _playing = clip != null; _from = Engine.time; }
     }
 
     //----------------------------------------

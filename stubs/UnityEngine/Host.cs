@@ -126,6 +126,8 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
+        // a blank clip's length: a short sound
+        public float length = 1.0f;
     }
 
     public class Font : Object

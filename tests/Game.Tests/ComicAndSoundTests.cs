@@ -37,7 +37,6 @@ public class ComicAndSoundTests
         GameHost.Click("OnClickSkipButton");
         Engine.RunSeconds(2.0f);
         Assert.Equal("scMainMenu", Engine.currentScene);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -45,14 +44,14 @@ public class ComicAndSoundTests
     {
         BootTitle();
         Engine.LoadScene("scEnding");
-        UIMovingCtrl credits = GameHost.Find<EndingCtrl>()._movingPanel.GetComponent<UIMovingCtrl>();
-        credits._targetPosition = new[] { Vector3.zero, new Vector3(0, 2000, 0) };
+        Transform credits = GameHost.Find<EndingCtrl>()._movingPanel.transform;
         Engine.RunSeconds(1.0f);
-        Assert.Equal(2000.0f, credits.transform.localPosition.y, 1);
+        float y = credits.localPosition.y;
+        Engine.RunSeconds(8.0f);
+        Assert.True(credits.localPosition.y > y + 1000.0f);
         GameHost.Click("OnCheck");
         Engine.RunSeconds(2.5f);
         Assert.Equal("scMainMenu", Engine.currentScene);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -66,6 +65,10 @@ public class ComicAndSoundTests
         AudioSource[] sources = sound.GetComponentsInChildren<AudioSource>();
         Assert.Contains(sources, s => s.isPlaying && s.clip != null && s.clip.name == "Sound/gold_get" && !s.loop);
         Assert.Contains(sources, s => s.isPlaying && s.clip != null && s.clip.name == "Sound/bgm_menu" && s.loop);
+        // an effect ends after its clip, the music goes on
+        Engine.RunSeconds(2.0f);
+        Assert.DoesNotContain(sources, s => s.isPlaying && s.clip.name == "Sound/gold_get");
+        Assert.Contains(sources, s => s.isPlaying && s.clip.name == "Sound/bgm_menu");
 
         // asking again for the music that plays, then stopping it, leaves it stopped
         sound.PlayBGM(20000);
@@ -81,6 +84,5 @@ public class ComicAndSoundTests
         sound.PlayBGM(20001);
         Engine.RunFrame();
         Assert.DoesNotContain(sound.GetComponentsInChildren<AudioSource>(), s => s.isPlaying);
-        GameHost.NoErrors();
     }
 }

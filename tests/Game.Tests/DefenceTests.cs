@@ -5,20 +5,6 @@ using Xunit;
 // Defence: waves of mobs from the tables, kills scored by type, arrows regenerating, the end.
 public class DefenceTests
 {
-    static readonly NPCCtrl.NPCLookType[] _looks =
-    {
-        NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Small, NPCCtrl.NPCLookType.Big, NPCCtrl.NPCLookType.Leader,
-        NPCCtrl.NPCLookType.Leader, NPCCtrl.NPCLookType.Normal, NPCCtrl.NPCLookType.Stone,
-    };
-
-    // a mob prefab of each defence mob type, as the scene's assets hold them
-    static GameObject MobPrefab(int type)
-    {
-        NPCCtrl ctrl = LevelContent.BuildNPC(Engine.Asset, _looks[type]);
-        ctrl._bodyMaterial = new[] { new Material(), new Material() };
-        return ctrl.gameObject;
-    }
-
     static InGameMgr EnterDefence(int difficulty, bool started = false)
     {
         if (!started)
@@ -26,9 +12,6 @@ public class DefenceTests
             GameHost.StartToMainMenu();
         }
         DataMgr.Instance.SetDefenceDifficulty(difficulty);
-        SceneTable.levelContent = level =>
-            GameHost.FindAll<DefenceMgr>().First()._mobPrefab = Enumerable.Range(0, 7).Select(MobPrefab).ToArray();
-        Engine.errors.Clear();
         Engine.LoadScene(DataMgr.Instance.GetDefenceSceneName(difficulty));
         Engine.RunSeconds(1.0f);
         return InGameMgr.instance;
@@ -69,7 +52,6 @@ public class DefenceTests
         Assert.Equal(best, DataMgr.Instance.GetDefenceLevelScore(difficulty));
         Assert.Equal(gold + DataMgr.Instance.GetDefenceReward(best), PluginMgr.Instance.GetGoldSum());
         Assert.Equal(DataMgr.Instance.GetDefenceLevelScore(-1), Social.scores["SURVIVAL_LEADERBOARD_ID"]);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -86,7 +68,6 @@ public class DefenceTests
         Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
         Assert.Equal(InGameMgr.InGameState.Play, level.GetInGameState());
         Assert.True(level.IsUsedContinue());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -102,7 +83,6 @@ public class DefenceTests
         Engine.RunSeconds(10.5f);
         Assert.True(level.GetHaveArrowCount() >= arrows + DataMgr.Instance.GetGameSettingData((int)Setting.Setting_DefenceModeArrowGenCount)
             + DataMgr.Instance.GetItemInfoValue1((int)InventoryItemInfo.InventoryItemValue.DefenseArrowGenPlus));
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -123,7 +103,6 @@ public class DefenceTests
         Engine.RunSeconds(1.0f);
         Assert.All(mobs, mob => Assert.True(mob._isDead));
         Assert.True(level.GetModeScore() > score);
-        GameHost.NoErrors();
     }
 
     [Theory]
@@ -154,7 +133,6 @@ public class DefenceTests
             Assert.True(GameHost.Find<InGameUIMgr>()._storeCanvas.GetComponent<StoreCtrl>()._notEnoughPopup.activeSelf);
             Assert.Equal(InGameMgr.InGameState.Over, level.GetInGameState());
         }
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -177,7 +155,6 @@ public class DefenceTests
         Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
         level.PlayerDamageForce(10.0f);
         Assert.NotEqual(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -195,7 +172,6 @@ public class DefenceTests
         PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
         Vector3 toMob = nearest.GetPosition() - hero.transform.position;
         Assert.Equal(MyUtil.Get2DAngleFromVectorXZ(toMob), hero.transform.eulerAngles.y, 0);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -234,7 +210,6 @@ public class DefenceTests
         Assert.False(level.NowSkillCooling(InGameMgr.SkillType.Concentrate));
         Assert.True(mob._isDead);
         Assert.Equal(PlayerCtrl.PlayerDeadState.Live, level.GetPlayerDeadState());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -267,7 +242,6 @@ public class DefenceTests
         Engine.RunSeconds(1.0f);
         Assert.False(GameHost.Find<PlayerCtrl>().AddedLightningJem());
         Assert.True(mobs[1].NowDamagePause());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -295,6 +269,5 @@ public class DefenceTests
         ModeMedalCtrl medal = GameHost.Find<MainMenuMgr>()._defenceMedal.GetComponent<ModeMedalCtrl>();
         Assert.Same(medal._medalSprites[1], medal.GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.Equal(1, DataMgr.Instance.GetLastViewMainMenuDefenceRank(0));
-        GameHost.NoErrors();
     }
 }

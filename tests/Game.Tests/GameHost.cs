@@ -5,6 +5,9 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
+using Xunit.Sdk;
+
+[assembly: GameHost.NoGameErrors]
 
 // The host's part for the tests: a fresh game on an empty save folder, scenes from the start's scene
 // table, frames, clicks. The save folders are this test run's own; each test starts them empty.
@@ -87,8 +90,18 @@ public static class GameHost
         return Engine.FindAll<T>();
     }
 
-    public static void NoErrors()
+    // every test fails when the game logged an error while it ran
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class NoGameErrors : BeforeAfterTestAttribute
     {
-        Assert.Empty(Engine.errors);
+        public override void Before(MethodInfo test)
+        {
+            Engine.errors.Clear();
+        }
+
+        public override void After(MethodInfo test)
+        {
+            Assert.Empty(Engine.errors);
+        }
     }
 }

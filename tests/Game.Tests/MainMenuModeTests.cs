@@ -62,7 +62,6 @@ public class MainMenuModeTests
         Assert.Equal("Defence mode is open", info._defenceModeActivateText.GetComponent<Text>().text);
         Assert.Equal("10 stars missing (33%)", info._storyStarText.GetComponent<Text>().text);
         Assert.True(info._storyStarInfo.activeSelf);
-        GameHost.NoErrors();
     }
 
     static SkillPageIconCtrl Icon(int skillType, int openLevel)

@@ -31,7 +31,6 @@ public class MainMenuTests
         Assert.Equal(PluginMgr.Instance.GetUserID(), menu._userIDTextObject.GetComponent<Text>().text);
         Assert.NotEmpty(PluginMgr.Instance.GetUserID());
         Assert.True(menu._dailyRewardPopup.activeSelf);
-        GameHost.NoErrors();
     }
 
     static MainMenuLevelButton LevelButton(int level)
@@ -84,7 +83,6 @@ public class MainMenuTests
         Assert.False(LevelButton(1)._starArr[0].activeSelf);
         Assert.Equal(0, DataMgr.Instance.GetLastClearLevel());
         Assert.False(LevelButton(1)._lockIcon.activeSelf);
-        GameHost.NoErrors();
     }
 }
 
@@ -156,11 +154,15 @@ public class MainMenuOptionTests
         GameHost.Click("OnClickDefenceRankList");
         Engine.RunSeconds(1.0f);
         Assert.True(menu._defenceRankListPopup.activeSelf);
+        GameHost.Click("OnClickCloseAreaButton");
+        Engine.RunSeconds(1.0f);
+        GameHost.Click("OnClickLeaderBoard");
+        Engine.RunSeconds(1.0f);
+        Assert.True(menu._leaderBoardButton.activeSelf);
         int shown = Social.viewsShown;
         GameHost.Click("OnClickGPGSLeaderBoard");
         GameHost.Click("OnClickGPGSAchievement");
         Assert.Equal(shown + 2, Social.viewsShown);
-        GameHost.NoErrors();
     }
 
     [Fact]

@@ -122,7 +122,6 @@ public class ShopTests
         Engine.RunSeconds(1.0f);
         Assert.Equal("Nothing to restore", PurchaseResult());
         Assert.False(DataMgr.Instance.NoAds());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -144,7 +143,6 @@ public class ShopTests
         Engine.RunSeconds(3.0f);
         Assert.Equal(10, landed);
         Assert.Equal(300, counter.GetNumber());
-        GameHost.NoErrors();
     }
 
     static DailyRewardItemCtrl Day(int idx)
@@ -184,6 +182,5 @@ public class ShopTests
         Engine.RunSeconds(1.0f);
         Assert.True(Engine.ClickOn(Day(1), "OnClick"));
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(0));
-        GameHost.NoErrors();
     }
 }

@@ -7,44 +7,13 @@ using Xunit;
 // patrol points.
 public static class LevelContent
 {
-    // an NPC as a level or a prefab holds it: its head collider and its sight; make gives each object
-    public static NPCCtrl BuildNPC(System.Func<string, GameObject> make, NPCCtrl.NPCLookType look)
-    {
-        GameObject npc = make("NPC");
-        npc.AddComponent<UnityEngine.AI.NavMeshAgent>();
-        npc.AddComponent<Animator>();
-        NPCCtrl ctrl = npc.AddComponent<NPCCtrl>();
-        ctrl._npcLookType = look;
-        Engine.Placeholders(ctrl, "_spellEffectObjects", 4);
-        GameObject head = make("Head");
-        head.transform.SetParent(npc.transform);
-        head.transform.localPosition = new Vector3(0, 1.7f, 0);
-        head.AddComponent<Rigidbody>();
-        head.AddComponent<SphereCollider>().isTrigger = true;
-        head.AddComponent<NPCHeadCollisionCtrl>()._npcObject = npc;
-        ctrl._headModel = head;
-        GameObject sight = make("LineOfSight");
-        sight.transform.SetParent(npc.transform);
-        sight.AddComponent<LineOfSight>();
-        return ctrl;
-    }
-
-    public static NPCCtrl PlaceNPC(InGameMgr level, Vector3 position, NPCCtrl.NPCLookType look = NPCCtrl.NPCLookType.Normal, float yaw = 0.0f)
-    {
-        NPCCtrl ctrl = BuildNPC(name => new GameObject(name), look);
-        ctrl.transform.SetParent(level._npcGroup.transform);
-        ctrl.transform.position = position;
-        ctrl.transform.rotation = Quaternion.Euler(0, yaw, 0);
-        return ctrl;
-    }
-
     // a level with NPCs at these places, entered from the main menu
     public static InGameMgr Enter(int level, params Vector3[] npcs)
     {
         return Enter(level, mgr =>
         {
             foreach (Vector3 p in npcs)
-                PlaceNPC(mgr, p);
+                SceneTable.PlaceNPC(mgr, p);
         });
     }
 
@@ -95,7 +64,6 @@ public class StoryLevelTests
     static InGameMgr EnterLevel(int level, params Vector3[] npcs)
     {
         GameHost.StartToMainMenu();
-        Engine.errors.Clear();
         return LevelContent.Enter(level, npcs);
     }
 
@@ -111,7 +79,6 @@ public class StoryLevelTests
         // pulled toward +x, the hero turns and shoots toward -x
         Assert.Equal(270.0f, GameHost.Find<PlayerCtrl>().transform.eulerAngles.y, 0);
         Assert.True(shot[0].GetComponent<Rigidbody>().velocity.x < -1.0f);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -126,8 +93,6 @@ public class StoryLevelTests
         // a penetrating arrow goes through the first NPC it kills
         LevelContent.Hit(shot[0], level.GetNPCCtrl(0));
         Assert.False(shot[0].IsHold());
-
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -177,7 +142,6 @@ public class StoryLevelTests
         GameHost.Click("OnClickEXITButton");
         Engine.RunSeconds(4.0f);
         Assert.Equal("scMainMenu", Engine.currentScene);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -202,7 +166,6 @@ public class StoryLevelTests
         Engine.RunSeconds(5.0f);
         Assert.Equal(DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_ContinueArrow), level.GetHaveArrowCount());
         Assert.True(level.IsUsedContinue());
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -271,7 +234,7 @@ public class StoryLevelTests
         Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.New, 0).starCount);
 
         GameHost.StartToMainMenu(true);
-        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+        SceneTable.levelContent = mgr => SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
         GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
         Engine.RunSeconds(3.0f);
         Assert.True(InGameMgr.instance.NowReplay());
@@ -293,9 +256,9 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         InGameMgr level = LevelContent.Enter(2, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
-            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10), NPCCtrl.NPCLookType.Small);
-            LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 10));
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
+            SceneTable.PlaceNPC(mgr, new Vector3(3, 0, 10), NPCCtrl.NPCLookType.Small);
+            SceneTable.PlaceNPC(mgr, new Vector3(-3, 0, 10));
         });
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(1));
@@ -327,7 +290,6 @@ public class StoryLevelTests
         Engine.RunFrame();
         Assert.True(lost == null);
         Assert.False(level.GetNPCCtrl(2)._isDead);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -336,10 +298,10 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         InGameMgr level = LevelContent.Enter(2, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Stone;
-            LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 14))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Explosion;
-            LevelContent.PlaceNPC(mgr, new Vector3(6, 0, 14));
-            LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 14));
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Stone;
+            SceneTable.PlaceNPC(mgr, new Vector3(4, 0, 14))._npcDeadEffect = NPCCtrl.NPCDeadEffect.Explosion;
+            SceneTable.PlaceNPC(mgr, new Vector3(6, 0, 14));
+            SceneTable.PlaceNPC(mgr, new Vector3(-4, 0, 14));
         });
         NPCCtrl stone = level.GetNPCCtrl(0);
         ArrowCtrl first = LevelContent.Shoot(0, -1)[0];
@@ -359,7 +321,6 @@ public class StoryLevelTests
         explosion.OnStateExit(animator, _state, 0);
         Assert.True(level.GetNPCCtrl(2)._isDead);
         Assert.False(level.GetNPCCtrl(3)._isDead);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -369,7 +330,7 @@ public class StoryLevelTests
         LevelContent.Enter(2, mgr =>
         {
             // the horn: a V before the face, its tips at the sides of the head
-            NPCCtrl big = LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10), NPCCtrl.NPCLookType.Big, 180.0f);
+            NPCCtrl big = SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10), NPCCtrl.NPCLookType.Big, 180.0f);
             big._lookTypeEffect = new GameObject("Horn");
             big._lookTypeEffect.AddComponent<SphereCollider>();
             HornCtrl horn = big._lookTypeEffect.AddComponent<HornCtrl>();
@@ -385,7 +346,6 @@ public class StoryLevelTests
         Assert.Equal(HornCtrl.HornState.Broken, npc._lookTypeEffect.GetComponent<HornCtrl>().GetState());
         LevelContent.Hit(ShotAtHead(npc), npc);
         Assert.True(npc._isDead);
-        GameHost.NoErrors();
     }
 
     static GameObject Point(float x, float z)
@@ -408,7 +368,7 @@ public class StoryLevelTests
     public void AnNPCThatSeesTheHeroChasesItAndItsAttackKillsIt()
     {
         GameHost.StartToMainMenu();
-        LevelContent.Enter(2, mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 8), NPCCtrl.NPCLookType.Normal, 180.0f));
+        LevelContent.Enter(2, mgr => SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 8), NPCCtrl.NPCLookType.Normal, 180.0f));
         NPCCtrl npc = InGameMgr.instance.GetNPCCtrl(0);
         Animator animator = npc.GetComponent<Animator>();
 
@@ -436,7 +396,6 @@ public class StoryLevelTests
         Engine.RunSeconds(6.0f);
         Assert.True(GameHost.Find<InGameUIMgr>()._failPopup.activeSelf);
         Assert.Equal(1, DataMgr.Instance.GetFailCount(2));
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -474,7 +433,6 @@ public class StoryLevelTests
         Assert.True(AimTurn() < turn * 0.5f);
         GameHost.Click("TouchUpDetailedAngleButton");
         Assert.False(level.GetSkillActive(InGameMgr.SkillType.DetailedAngle));
-        GameHost.NoErrors();
     }
 
     // how far the hero turns when the pulled joystick swings 45 degrees
@@ -502,8 +460,8 @@ public class StoryLevelTests
         int review = DataMgr.Instance.GetGameSettingData((int)DataMgr.GameSettingData.LastLevelForShowReviewPopup);
         InGameMgr level = LevelContent.Enter(review, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10))._isGoldType = true;
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 25));
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10))._isGoldType = true;
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 25));
         });
         int gold = PluginMgr.Instance.GetGoldSum();
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
@@ -526,7 +484,6 @@ public class StoryLevelTests
         GameHost.Click("OnClickLikeYesButton");
         GameHost.Click("OnClickRatingYesButton");
         Assert.StartsWith("market://", Application.openedURL);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -537,8 +494,8 @@ public class StoryLevelTests
         DataMgr.Instance.SetItemSlotInfo(0, 1);
         LevelContent.Enter(2, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
-            LevelContent.PlaceNPC(mgr, new Vector3(4, 0, 10))._startState = NPCCtrl.NPCState.Die;
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
+            SceneTable.PlaceNPC(mgr, new Vector3(4, 0, 10))._startState = NPCCtrl.NPCState.Die;
         });
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(1));
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], InGameMgr.instance.GetNPCCtrl(0));
@@ -557,7 +514,7 @@ public class StoryLevelTests
         DataMgr.Instance.ChangeDifficulty();
 
         GameHost.StartToMainMenu(true);
-        SceneTable.levelContent = mgr => LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 10));
+        SceneTable.levelContent = mgr => SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
         GameHost.Click("OnClickReplayPageButton");
         GameHost.Click("OnClickChangeReplayDifficulty");
         GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
@@ -572,8 +529,8 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         LevelContent.Enter(2, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
-            LevelContent.PlaceNPC(mgr, new Vector3(0, 0, 14), NPCCtrl.NPCLookType.Leader)._npcResponse = NPCCtrl.NPCResponse.Resurrection;
+            SceneTable.PlaceNPC(mgr, new Vector3(3, 0, 10));
+            SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 14), NPCCtrl.NPCLookType.Leader)._npcResponse = NPCCtrl.NPCResponse.Resurrection;
         });
         NPCCtrl dead = InGameMgr.instance.GetNPCCtrl(0);
         NPCCtrl leader = InGameMgr.instance.GetNPCCtrl(1);
@@ -583,7 +540,6 @@ public class StoryLevelTests
         spell.OnStateEnter(leader.GetComponent<Animator>(), new AnimatorStateInfo { length = 2.0f }, 0);
         Engine.RunSeconds(4.0f);
         Assert.False(dead._isDead);
-        GameHost.NoErrors();
     }
 
     // an NPC that patrols between two points, out of the hero's sight
@@ -592,7 +548,7 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         LevelContent.Enter(2, mgr =>
         {
-            NPCCtrl npc = LevelContent.PlaceNPC(mgr, new Vector3(-4, 0, 30), look);
+            NPCCtrl npc = SceneTable.PlaceNPC(mgr, new Vector3(-4, 0, 30), look);
             npc._eAwakePattern = NPCCtrl.NPCAwakePattern.Patrol;
             npc._startPointObject = new GameObject("Start");
             npc._startPointObject.transform.position = new Vector3(-4, 0, 30);
@@ -627,7 +583,6 @@ public class StoryLevelTests
         Assert.True(Mathf.Abs(npc.transform.eulerAngles.y - yaw) > 10.0f);
         AwakeUntil(awake, npc, () => npc.GetPosition().x < 0.0f);
         Assert.True(npc.GetPosition().x < 0.0f);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -649,7 +604,6 @@ public class StoryLevelTests
         }
         Assert.Contains("tTeleportEnd", animator.triggers);
         Assert.True(Vector3.Distance(new Vector3(4, 0, 30), npc.GetPosition()) < 1.5f);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -658,8 +612,8 @@ public class StoryLevelTests
         GameHost.StartToMainMenu();
         LevelContent.Enter(2, mgr =>
         {
-            LevelContent.PlaceNPC(mgr, new Vector3(3, 0, 10));
-            NPCCtrl listener = LevelContent.PlaceNPC(mgr, new Vector3(-3, 0, 16));
+            SceneTable.PlaceNPC(mgr, new Vector3(3, 0, 10));
+            NPCCtrl listener = SceneTable.PlaceNPC(mgr, new Vector3(-3, 0, 16));
             listener._npcSense = NPCCtrl.NPCSense.Hearing;
             listener._npcResponse = NPCCtrl.NPCResponse.Go;
         });
@@ -679,6 +633,5 @@ public class StoryLevelTests
             Engine.RunFrame();
         }
         Assert.Contains("tAwake", animator.triggers);
-        GameHost.NoErrors();
     }
 }

@@ -36,7 +36,6 @@ public class TargetRangeTests
         Engine.RunSeconds(45.0f);
         Assert.Equal(range.GetModeScore(), DataMgr.Instance.GetTargetRangeScore(0));
         Assert.Equal(gold + DataMgr.Instance.GetDefenceReward(range.GetModeScore()), PluginMgr.Instance.GetGoldSum());
-        GameHost.NoErrors();
     }
 
     static GameObject Point(Vector3 position)
@@ -75,6 +74,5 @@ public class TargetRangeTests
         Assert.NotEqual(-3.0f, walker.transform.position.x);
         // the curve's target has flown its Bezier curve to the end in its time
         Assert.Equal(new Vector3(4, 0, 15), flyer.transform.position);
-        GameHost.NoErrors();
     }
 }

@@ -28,7 +28,6 @@ public class TitleTests
         Assert.Equal(0, PluginMgr.Instance.GetTodayRewardIdx());
         Assert.Equal(100, title._loadingNumber.GetComponent<MyNumber>().GetNumber());
         Assert.True(title._touchScreen.activeSelf);
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -47,7 +46,6 @@ public class TitleTests
         GameHost.Click("OnTouchScreen");
         Engine.RunSeconds(3.0f);
         Assert.Equal("scMainMenu", Engine.currentScene);
-        GameHost.NoErrors();
     }
 
     // another device's record in the cloud: level 1 cleared on easy, 900 gold
@@ -97,7 +95,6 @@ public class TitleTests
                 Assert.Equal("900", CloudServices.GetString("gold"));
                 break;
         }
-        GameHost.NoErrors();
     }
 
     [Fact]
@@ -114,6 +111,5 @@ public class TitleTests
         Engine.RunFrame();
         GameHost.Click("OnClickExitOK");
         Assert.True(Application.quitRequested);
-        GameHost.NoErrors();
     }
 }
