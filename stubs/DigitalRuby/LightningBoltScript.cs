@@ -7,11 +7,9 @@ namespace DigitalRuby.LightningBolt
     {
         public GameObject StartObject;
         public GameObject EndObject;
-        public int triggerCount;
-
+        // the bolt is drawn by nothing
         public void Trigger()
         {
-            triggerCount++;
         }
     }
 }

@@ -208,12 +208,11 @@ namespace UnityEngine
         public static int Max(int a, int b) { return Math.Max(a, b); }
     }
 
-    // Random.Range; the host may reseed it for a repeatable run
+    // Random.Range, from a fixed seed for a repeatable run
     public static class Random
     {
         static System.Random _random = new System.Random(1);
 
-        public static void InitState(int seed) { _random = new System.Random(seed); }
         public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
     }

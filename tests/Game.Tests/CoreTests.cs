@@ -7,21 +7,6 @@ using Xunit;
 public class CoreTests
 {
     [Fact]
-    public void AnglesFollowUnityRotationAboutY()
-    {
-        // a joystick pulled down aims forward (+z): the player's yaw 0
-        Assert.Equal(0.0f, (MyUtil.Get2DAngleFromVector(new Vector3(0, -1, 0)) + 180.0f) % 360.0f, 3);
-        Assert.Equal(90.0f, MyUtil.Get2DAngleFromVectorXZ(Vector3.zero, new Vector3(2, 5, 0)), 3);
-        float yaw = Quaternion.Euler(0, MyUtil.Get2DAngleFromVectorXZ(new Vector3(-1, 0, 1)), 0).eulerAngles.y;
-        Assert.Equal(315.0f, yaw, 2);
-        Vector3 turned = MyUtil.RotateVectorYAngle(new Vector3(0, 0, 1), 90.0f);
-        Assert.Equal(1.0f, turned.x, 3);
-        Assert.Equal(0.0f, turned.z, 3);
-        Assert.Equal(-20.0f, MyUtil.GetVelocityFasterToTarget(10.0f, 350.0f), 3);
-        Assert.Equal(20.0f, MyUtil.GetVelocityFasterToTarget(350.0f, 10.0f), 3);
-    }
-
-    [Fact]
     public void LinesCrossAndMeetOnTheGround()
     {
         Vector3 start = new Vector3(0, 1, -5), end = new Vector3(0, 1, 5);

@@ -29,7 +29,7 @@ public static class LevelContent
 
     public static readonly AnimatorStateInfo State = new AnimatorStateInfo { length = 1.0f };
 
-    // the joystick pulled back toward (x, y), then let go; the animator's Shot state fires
+    // the joystick pulled back toward (x, y), then let go back to its centre; the animator's Shot state fires
     public static ArrowCtrl[] Shoot(float x, float y)
     {
         PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
@@ -41,6 +41,8 @@ public static class LevelContent
         CnInputManager.SetAxis("Vertical", y);
         Engine.RunSeconds(0.5f);
         CnInputManager.isJoystickUIOn = false;
+        CnInputManager.SetAxis("Horizontal", 0);
+        CnInputManager.SetAxis("Vertical", 0);
         Engine.RunFrame();
         PlayerState_Shot shot = new PlayerState_Shot();
         shot.OnStateEnter(animator, State, 0);
@@ -159,7 +161,7 @@ public class StoryLevelTests
         Assert.Equal(0, level.GetHaveArrowCount());
         Engine.RunSeconds(6.0f);
         InGameUIMgr ui = GameHost.Find<InGameUIMgr>();
-        Assert.True(ui._failPopup.activeSelf || ui._continuePopup.activeSelf);
+        Assert.True(ui._failPopup.activeSelf);
         Assert.Equal(1, DataMgr.Instance.GetFailCount(2));
 
         GameHost.Click("OnClickRewardAdsbutton");

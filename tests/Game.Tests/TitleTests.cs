@@ -76,14 +76,16 @@ public class TitleTests
         GameHost.Click("OnClickDataType", choice);
         GameHost.Click("OnClickCloudSyncPopupComplete");
         Engine.RunSeconds(2.0f);
-        // a merge is done at once: the popup closes and the touch screen shows
-        Assert.Equal(choice == 0, title._touchScreen.activeSelf);
         switch (choice)
         {
             case 0:
                 Assert.Equal(900, PluginMgr.Instance.GetGoldSum());
                 Assert.Equal(1, DataMgr.Instance.GetLastClearLevel());
                 Assert.Equal(FileSaveData.CloudSyncType.Use, DataMgr.Instance.GetCloudSyncType());
+                // the popup shows the merged record until the player closes it; then the touch screen shows
+                GameHost.Click("OnClickCloudSyncPopupClose");
+                Engine.RunSeconds(1.0f);
+                Assert.True(title._touchScreen.activeSelf);
                 break;
             case 1:
                 Assert.Equal(100, PluginMgr.Instance.GetGoldSum());

@@ -8,12 +8,9 @@ public class MainMenuPCCtrl : MonoBehaviour
     public GameObject _underShadow;
     public GameObject _bowString;
 
-    bool _drawFlag;
-
     // the hero draws the bow (the over draw animation)
     public void SetDrawFlag(bool draw)
     {
-        _drawFlag = draw;
         _bowString.SetActive(draw);
     }
 

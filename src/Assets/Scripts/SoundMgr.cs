@@ -24,10 +24,34 @@ using System.Collections.Generic;
 		private int								_nextBGMID							= 0;
 
 	// ids of the sound list that the scripts look up under SoundMgr
-	public static class FXType { public const int goldCoin = 1, getPotion = 11008, addArrow = 11009, magicShield = 11010, newRecord = 13000, star = 13001, hardStar = 13002; }
-	public static class FxType { public const int FX_GOLD_GET = 2, FX_TABLE_REWARD_GET_GOLD = 2, FX_TABLE_ITEM_GET = 13003, FX_GOLD_INSERT = 13004; }
-	public static class SE_List { public const int SE_KILL_ARROW = 11011; }
-	public static class ActiveFXSoundUintType { public const int GoldCoin = 1; }
+	public static class FXType
+	{
+		public const int		goldCoin						= 1;
+		public const int		getPotion						= 11008;
+		public const int		addArrow						= 11009;
+		public const int		magicShield						= 11010;
+		public const int		newRecord						= 13000;
+		public const int		star							= 13001;
+		public const int		hardStar						= 13002;
+	}
+
+	public static class FxType
+	{
+		public const int		FX_GOLD_GET						= 2;
+		public const int		FX_TABLE_REWARD_GET_GOLD		= 2;
+		public const int		FX_TABLE_ITEM_GET				= 13003;
+		public const int		FX_GOLD_INSERT					= 13004;
+	}
+
+	public static class SE_List
+	{
+		public const int		SE_KILL_ARROW					= 11011;
+	}
+
+	public static class ActiveFXSoundUintType
+	{
+		public const int		GoldCoin						= 1;
+	}
 
 	public SoundMgr()
 	{

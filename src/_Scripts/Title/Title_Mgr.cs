@@ -462,8 +462,7 @@ public class TitleMgr : MonoBehaviour {
     }
     public void OnClickCloudSyncPopupComplete()
     {
-        if (_cloudSyncPopupCtrl.OnClickComplete())
-            OnClickCloudSyncPopupClose();
+        _cloudSyncPopupCtrl.OnClickComplete();
     }
 
     // 받아온 상태에서 취소를 눌렀을 경우.

@@ -592,7 +592,10 @@ public class InGameMgr : MonoBehaviour
             }
         }
 
-        if (isDefence) PluginMgr.Instance.UseSelectedItems();
+        if (isDefence)
+        {
+            PluginMgr.Instance.UseSelectedItems();
+        }
     }
 
     public void InitSpecialEffect()

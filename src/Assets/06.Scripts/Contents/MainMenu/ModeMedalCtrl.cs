@@ -12,7 +12,6 @@ public class ModeMedalCtrl : MonoBehaviour
     public float _changeTime = 0.5f;
 
     Image _iconImage;
-    int _rank;
     int _mode;
     int _nextRank;
     float _changeDelay;
@@ -21,7 +20,6 @@ public class ModeMedalCtrl : MonoBehaviour
 
     public void SetIconImg(int rank, int mode)
     {
-        _rank = rank;
         _mode = mode;
         if (_iconImage == null)
         {
