@@ -43,6 +43,11 @@ public static class SceneTable
                 "_difficultyEasyInfoPopup", "_dailyRewardPopup", "_googleFestivalPopup", "_googleFestivalPopup_Limit", "_cloudSyncPopup",
                 "_skillOptionBG", "_checkGoldUsePopup", "_purchaseResutlPopup", "_skinBuyEventPopup", "_skinAbilityInfoPopup", "_creditPanel");
             menu._defenceModeLockPopup.transform.localScale = Vector3.zero;
+            // the rows of the replay page, and of the defence rank list, one a rank
+            menu._replayListPopup.GetComponent<ButtonScrollAreaMgr>()._buttonPrefab.AddComponent<ReplayListButtonCtrl>();
+            ButtonScrollAreaMgr ranks = menu._defenceRankListPopup.GetComponent<ButtonScrollAreaMgr>();
+            ranks._buttonPrefab.AddComponent<DefenceRankListButtonCtrl>();
+            ranks._buttonTotalCount = DataMgr.Instance.GetDefenceRankCount();
             // the game-centre buttons slide out from behind the screen's edge (x = 0) to where they stand
             ((RectTransform)menu._leaderBoardButton.transform).anchoredPosition3D = new Vector3(-150, 0, 0);
             ((RectTransform)menu._achievementButton.transform).anchoredPosition3D = new Vector3(-300, 0, 0);
@@ -59,6 +64,8 @@ public static class SceneTable
         }
         else if (c is ButtonScrollAreaMgr list)
         {
+            // the menu's lists are columns of rows
+            list._direction = ButtonScrollAreaMgr.ScrollDirection.V;
             Sized(list._scrollRect, 800, 600);
             Sized(list._buttonPrefab, 800, 100);
         }

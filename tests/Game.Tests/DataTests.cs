@@ -59,7 +59,7 @@ public class DataTests
         Assert.Equal(2, data.GetStageStarCount(0, 0));
         Assert.Equal(DataMgr.ClearLevelNewRecordType.Time, data.SetClearLevelData(0, 4, 20.0f));
         Assert.Equal(DataMgr.ClearLevelNewRecordType.All, data.SetClearLevelData(0, 2, 10.0f));
-        Assert.Equal(DataMgr.ClearLevelNewRecordType.None, data.SetClearLevelData(0, 9, 90.0f));
+        Assert.Equal(DataMgr.ClearLevelNewRecordType.NoRecord, data.SetClearLevelData(0, 9, 90.0f));
         Assert.Equal(3, data.GetStageStarCount(0, 0));
         Assert.Equal(2, data.GetUseArrow(0, 0));
     }

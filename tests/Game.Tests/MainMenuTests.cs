@@ -126,24 +126,6 @@ public class MainMenuOptionTests
     }
 
     [Fact]
-    public void AReplayOfALevelPlaysItInReplayMode()
-    {
-        GameHost.StartToMainMenu();
-        ReplayDataMgr replays = DataMgr.Instance._replayDataMgr;
-        replays.StartNewRecord(0);
-        replays.RecordData(0.5, ReplayDataMgr.ReplayDataType.PCControl, 0, 1.0f);
-        replays.EndRecord(3, 5, 15, 12.0, DataMgr.ClearLevelNewRecordType.New, ReplayDataMgr.SaveType.Best);
-        GameHost.Click("OnClickReplayPageButton");
-        Engine.RunSeconds(1.0f);
-        Assert.Equal(3, replays.GetReplayDataInfo(0, ReplayDataMgr.SaveType.Best, 0).starCount);
-
-        GameHost.Find<MainMenuMgr>().GoInGame(0, true, ReplayDataMgr.SaveType.Best);
-        Engine.RunSeconds(2.0f);
-        Assert.Equal("scStage_1", Engine.currentScene);
-        Assert.True(DataMgr.Instance._replayDataMgr.NowReplaying());
-    }
-
-    [Fact]
     public void RankListsLeaderboardsAndAchievementsOpen()
     {
         GameHost.StartToMainMenu();
@@ -154,6 +136,10 @@ public class MainMenuOptionTests
         GameHost.Click("OnClickDefenceRankList");
         Engine.RunSeconds(1.0f);
         Assert.True(menu._defenceRankListPopup.activeSelf);
+        // one row a rank, with the score that reaches it
+        DefenceRankListButtonCtrl[] ranks = Engine.FindAll<DefenceRankListButtonCtrl>().OrderBy(r => r.GetButtonPositionIdx()).ToArray();
+        Assert.Equal(DataMgr.Instance.GetDefenceRankCount(), ranks.Length);
+        Assert.Equal(DataMgr.Instance.GetDefenceRankScore(2, 0), ranks[2]._scoreNumber.GetComponent<MyNumber>().GetNumber());
         GameHost.Click("OnClickCloseAreaButton");
         Engine.RunSeconds(1.0f);
         GameHost.Click("OnClickLeaderBoard");

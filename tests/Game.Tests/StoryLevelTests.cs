@@ -225,23 +225,40 @@ public class StoryLevelTests
         Assert.False(TutorialMgr.Instance.InProgress());
     }
 
+    // the replay page opened from the main menu; a row pressed as its button
+    static ReplayListButtonCtrl ReplayRow(int row)
+    {
+        return Engine.FindAll<ReplayListButtonCtrl>().First(r => r.GetButtonPositionIdx() == row);
+    }
+
     [Fact]
-    public void AClearSavesItsReplayAndTheReplayFeedsTheRecordedControlsBack()
+    public void AClearSavesItsReplayBestKeepsTheBestAndTheRowPlaysItWithItsOwnSkills()
     {
         InGameMgr level = EnterLevel(2, new Vector3(0, 0, 10));
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
         Engine.RunSeconds(8.0f);
-        ReplayDataMgr replays = DataMgr.Instance._replayDataMgr;
-        Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.Best, 0).starCount);
-        Assert.Equal(3, replays.GetReplayDataInfo(2, ReplayDataMgr.SaveType.New, 0).starCount);
+        // a slower clear with one arrow more is the New replay; Best keeps the first
+        level = LevelContent.Enter(2, new Vector3(0, 0, 10));
+        LevelContent.Shoot(1, 0);
+        Engine.RunSeconds(2.0f);
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(0));
+        Engine.RunSeconds(8.0f);
 
         GameHost.StartToMainMenu(true);
-        SceneTable.levelContent = mgr => SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
-        GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
+        GameHost.ClearLevels(3);
+        Assert.True(DataMgr.Instance.GetSkillEnable(InGameMgr.SkillType.Penetrate));
+        GameHost.Click("OnClickReplayPageButton");
+        Engine.RunSeconds(1.0f);
+        Assert.Equal(1, ReplayRow(4)._arrowNumber.GetComponent<MyNumber>().GetNumber());
+        Assert.Equal(2, ReplayRow(5)._arrowNumber.GetComponent<MyNumber>().GetNumber());
+        Assert.True(ReplayRow(6)._emptyObject.activeSelf);
+
+        Assert.True(Engine.ClickOn(ReplayRow(4), "OnClick"));
         Engine.RunSeconds(3.0f);
         Assert.True(InGameMgr.instance.NowReplay());
-        // the recorded draw and release come back: the hero draws and shoots
+        // the recorded draw and release come back, with the skills the run had: none
         Assert.Contains("tShot", GameHost.Find<PlayerCtrl>().GetComponent<Animator>().triggers);
+        Assert.False(InGameMgr.instance.GetSkillActive(InGameMgr.SkillType.Penetrate));
     }
 
     static GameObject Scenery(string tag)
@@ -519,7 +536,7 @@ public class StoryLevelTests
         SceneTable.levelContent = mgr => SceneTable.PlaceNPC(mgr, new Vector3(0, 0, 10));
         GameHost.Click("OnClickReplayPageButton");
         GameHost.Click("OnClickChangeReplayDifficulty");
-        GameHost.Find<MainMenuMgr>().GoInGame(2, true, ReplayDataMgr.SaveType.Best);
+        Assert.True(Engine.ClickOn(ReplayRow(4), "OnClick"));
         Engine.RunSeconds(2.0f);
         Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetMaxArrowCount());
         Assert.Equal(DataMgr.Instance.GetMaxArrowCountInLevel(2, 1), InGameMgr.instance.GetHaveArrowCount());

@@ -11,8 +11,8 @@ public class DataMgr
     //----------------------------------------
     public enum ClearLevelNewRecordType
     {
-        NoRecord = 0,       // not saved (a replay)
-        None,               // no better record
+        NoRecord = 0,       // nothing better to save (or a replay)
+        None,               // no record type
         New,                // the first clear
         Arrow,              // fewer arrows
         Time,               // a faster time
@@ -501,7 +501,7 @@ public class DataMgr
         {
             bool arrow = useArrow < data._nUseArrowCount.GetValue();
             bool time = playTime < data._fClearTime.GetValue();
-            type = arrow && time ? ClearLevelNewRecordType.All : arrow ? ClearLevelNewRecordType.Arrow : time ? ClearLevelNewRecordType.Time : ClearLevelNewRecordType.None;
+            type = arrow && time ? ClearLevelNewRecordType.All : arrow ? ClearLevelNewRecordType.Arrow : time ? ClearLevelNewRecordType.Time : ClearLevelNewRecordType.NoRecord;
             if (arrow)
             {
                 data._nUseArrowCount.SetValue(useArrow);
@@ -674,7 +674,7 @@ public class DataMgr
             data._nScore.SetValue(score);
             return first ? ClearLevelNewRecordType.New : ClearLevelNewRecordType.All;
         }
-        return ClearLevelNewRecordType.None;
+        return ClearLevelNewRecordType.NoRecord;
     }
 
     public int GetDefenceReward(int score)
@@ -1007,9 +1007,10 @@ public class DataMgr
         arr = (int[])_skillLevel.Clone();
     }
 
+    // while a replay plays, the skill levels it was recorded with
     public int GetSkillLevel(InGameMgr.SkillType type)
     {
-        return _skillLevel[(int)type];
+        return _replayDataMgr.NowReplaying() ? _replayDataMgr.GetDataHead().skillLevelArr[(int)type] : _skillLevel[(int)type];
     }
 
     public bool GetSkillEnable(InGameMgr.SkillType type)
