@@ -70,8 +70,8 @@ public class DataTests
         GameHost.Restart();
         DataMgr data = DataMgr.Instance;
         data.InitDataMgr();
-        Assert.Equal(0, data.GetStoryRank(999));
-        Assert.Equal(1, data.GetStoryRank(1000));
+        Assert.Equal(0, data.GetStoryRank(2999));
+        Assert.Equal(1, data.GetStoryRank(3000));
         Assert.Equal(data.GetStoryRankCount() - 1, data.GetStoryRank(100000));
         Assert.Equal(2, data.GetDefenceRank(1000, 0));
         Assert.Equal(2, data.GetDefenceRank(800, 1));

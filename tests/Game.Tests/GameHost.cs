@@ -39,6 +39,7 @@ public static class GameHost
             type.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
         Application.quitRequested = false;
+        SIS.IAPManager.Reset();
         SceneTable.Install();
         SceneTable.levelContent = null;
     }

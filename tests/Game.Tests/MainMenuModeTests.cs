@@ -62,6 +62,16 @@ public class MainMenuModeTests
         Assert.Equal("Defence mode is open", info._defenceModeActivateText.GetComponent<Text>().text);
         Assert.Equal("10 stars missing (33%)", info._storyStarText.GetComponent<Text>().text);
         Assert.True(info._storyStarInfo.activeSelf);
+
+        // every star, each level on its slowest three-star clear: the points to the next medal
+        for (int i = 0; i <= DataMgr.Instance.GetMaxLevel(); i++)
+        {
+            DataMgr.Instance.SetClearLevelData(i, 3 + i, 30.0f + 10 * i, 0);
+        }
+        info.ResetInfo();
+        Assert.Equal(1, DataMgr.Instance.GetStoryRank(-1));
+        Assert.True(info._storyNextMedalText.activeSelf);
+        Assert.Contains((DataMgr.Instance.GetStoryRankScore(2) - DataMgr.Instance.GetTotalScore(0)).ToString(), info._storyNextMedalText.GetComponent<Text>().text);
     }
 
     static SkillPageIconCtrl Icon(int skillType, int openLevel)

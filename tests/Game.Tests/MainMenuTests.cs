@@ -69,13 +69,13 @@ public class MainMenuTests
         GameHost.StartToMainMenu();
         DataMgr.Instance.SetClearLevelData(0, 2, 10.0f, 1);
         DataMgr.Instance.SaveAllGameData();
+        MainMenuMgr before = Menu();
         GameHost.Click("OnClickChangeDifficulty");
-        Engine.RunSeconds(1.0f);
+        Engine.RunSeconds(3.0f);
         Assert.Equal((int)DataMgr.DifficultyType.Hard, DataMgr.Instance.GetCurrentDifficulty());
+        // the menu reloads with that difficulty's records
+        Assert.NotSame(before, Menu());
         Assert.True(Menu()._difficultyHardText.activeSelf);
-
-        GameHost.StartToMainMenu(true);
-        Assert.Equal((int)DataMgr.DifficultyType.Hard, DataMgr.Instance.GetCurrentDifficulty());
         GameHost.Click("OpenStoryModeLevelList");
         Engine.RunSeconds(1.0f);
         Assert.Equal(3, DataMgr.Instance.GetStageStarCount(0, -1));
@@ -83,6 +83,9 @@ public class MainMenuTests
         Assert.False(LevelButton(1)._starArr[0].activeSelf);
         Assert.Equal(0, DataMgr.Instance.GetLastClearLevel());
         Assert.False(LevelButton(1)._lockIcon.activeSelf);
+
+        GameHost.StartToMainMenu(true);
+        Assert.Equal((int)DataMgr.DifficultyType.Hard, DataMgr.Instance.GetCurrentDifficulty());
     }
 }
 

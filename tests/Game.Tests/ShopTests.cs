@@ -125,6 +125,22 @@ public class ShopTests
     }
 
     [Fact]
+    public void AProductTheTestMarkedBoughtIsGrantedByItsPurchaseAndByRestore()
+    {
+        GameHost.StartToMainMenu();
+        SIS.DBManager.SetPurchase(DataMgr.Instance.GetGoldPackID(0));
+        GameHost.Click("OnClickAddGoldButton");
+        Engine.RunFrame();
+        Engine.FindAll<GoldStoreItemCtrl>().First().OnClickBuyButton();
+        Engine.RunSeconds(1.0f);
+        Assert.Equal(100 + DataMgr.Instance.GetGoldPackGoldCount(0), PluginMgr.Instance.GetGoldSum());
+
+        SIS.DBManager.SetPurchase("removeAds");
+        GameHost.Click("OnClickRestorePurchaseButton");
+        Assert.True(DataMgr.Instance.NoAds());
+    }
+
+    [Fact]
     public void TheGoldStoreShowsAPackACellAndGoldGainedFliesToTheCountingCounter()
     {
         GameHost.StartToMainMenu();
@@ -172,7 +188,7 @@ public class ShopTests
         Assert.False(DataMgr.Instance.GetDailyRewardNoti());
         Assert.Empty(Services.NotificationService.scheduled);
         GameHost.Click("OnClickRewardNotiSet");
-        Assert.Single(Services.NotificationService.scheduled);
+        Assert.Equal("Day 2", Services.NotificationService.scheduled.Single().message);
 
         // the next day brings the next reward
         string state = Path.Combine(Application.persistentDataPath, "DR.dat");
@@ -182,5 +198,8 @@ public class ShopTests
         Engine.RunSeconds(1.0f);
         Assert.True(Engine.ClickOn(Day(1), "OnClick"));
         Assert.Equal(1, PluginMgr.Instance.GetItemCountSum(0));
+        GameHost.Click("OnClickRewardNotiSet");
+        GameHost.Click("OnClickRewardNotiSet");
+        Assert.Equal("Day 3", Services.NotificationService.scheduled.Single().message);
     }
 }

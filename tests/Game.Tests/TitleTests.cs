@@ -91,6 +91,10 @@ public class TitleTests
                 Assert.Equal(100, PluginMgr.Instance.GetGoldSum());
                 Assert.Equal("100", CloudServices.GetString("gold"));
                 Assert.Equal("-1", CloudServices.GetString("lastLevel"));
+                // the other device's cleared levels are gone: a later merge brings none back
+                Assert.Equal("", CloudServices.GetString("level_0_1"));
+                PluginMgr.Instance.MergeNPCloudData();
+                Assert.Equal(-1, DataMgr.Instance.GetLastClearLevel());
                 break;
             case 2:
                 Assert.Equal(FileSaveData.CloudSyncType.NoUse, DataMgr.Instance.GetCloudSyncType());

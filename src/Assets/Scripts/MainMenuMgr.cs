@@ -779,6 +779,8 @@ public class MainMenuMgr : MonoBehaviour {
 			if (_currentChangeDifficultyEffectTime <= 0.0f) {
 				_currentChangeDifficultyEffectTime = 0.0f;
 				PlayMenuBGM();
+				StoreMgr.Instance.Clean();
+				Fader.Instance.FadeIn(1.0f).LoadLevel("scMainMenu");
 			}
 
 			float r = _currentChangeDifficultyEffectTime / _changeDifficultyEffectTime;

@@ -96,18 +96,30 @@ public class PluginMgr
         AdService.Rewarded += OnAdRewarded;
         AdService.Closed -= OnAdClosed;
         AdService.Closed += OnAdClosed;
+        SIS.IAPManager.purchaseSucceededEvent -= OnPurchaseSucceeded;
+        SIS.IAPManager.purchaseSucceededEvent += OnPurchaseSucceeded;
         SIS.IAPManager.purchaseFailedEvent -= OnPurchaseFailed;
         SIS.IAPManager.purchaseFailedEvent += OnPurchaseFailed;
     }
 
-    // a purchase that did not go through: gold packs answer to the store, restore and the others to the main menu
+    void OnPurchaseSucceeded(string productID)
+    {
+        OnPurchaseResult(true, productID, null);
+    }
+
     void OnPurchaseFailed(string productID, string error)
+    {
+        OnPurchaseResult(false, productID, error);
+    }
+
+    // a purchase's result: gold packs answer to the store, restore and the others to the main menu
+    void OnPurchaseResult(bool success, string productID, string error)
     {
         for (int i = 0; i < DataMgr.Instance.GetGoldPackListCount(); i++)
         {
             if (DataMgr.Instance.GetGoldPackID(i) == productID)
             {
-                StoreMgr.Instance.ResultBuyGold(false, error);
+                StoreMgr.Instance.ResultBuyGold(success, error);
                 return;
             }
         }
@@ -117,11 +129,11 @@ public class PluginMgr
         }
         if (productID == "restore")
         {
-            MainMenuMgr.instance.OpenRestoreResultPopup(false, -1);
+            MainMenuMgr.instance.OpenRestoreResultPopup(success, -1);
         }
         else
         {
-            MainMenuMgr.instance.OpenPurchaseResult(false, productID);
+            MainMenuMgr.instance.OpenPurchaseResult(success, productID);
         }
     }
 
@@ -313,11 +325,12 @@ public class PluginMgr
     //----------------------------------------
     //  Notifications
     //----------------------------------------
-    // tomorrow's reward is announced
+    // tomorrow's reward is announced: the day after today's (-1: today's is claimed, the next is due)
     public void SetDailyRewardNoti(int todayIdx)
     {
+        int nextIdx = (todayIdx == -1 ? _dailyRewardDay : todayIdx + 1) % DataMgr.Instance.GetDailyRewardInfoLenth();
         NotificationService.CancelAll();
-        NotificationService.Schedule(DateTime.Today.AddDays(1), DataMgr.Instance._multiLangMgr.GetString(30084).Replace("{0}", (todayIdx + 2).ToString()));
+        NotificationService.Schedule(DateTime.Today.AddDays(1), DataMgr.Instance._multiLangMgr.GetString(30084).Replace("{0}", (nextIdx + 1).ToString()));
     }
 
     public void DeleteAllLocalNoti()
@@ -523,21 +536,19 @@ public class PluginMgr
         {
             return;
         }
-        CloudServices.SetString("level_" + difficulty + "_" + level,
-            DataMgr.Instance.GetUseArrow(level, difficulty) + ";" + DataMgr.Instance.GetClearTime(level, difficulty).ToString(CultureInfo.InvariantCulture));
+        // a level not cleared is an empty record
+        CloudServices.SetString("level_" + difficulty + "_" + level, DataMgr.Instance.GetStageStarCount(level, difficulty) == 0 ? ""
+            : DataMgr.Instance.GetUseArrow(level, difficulty) + ";" + DataMgr.Instance.GetClearTime(level, difficulty).ToString(CultureInfo.InvariantCulture));
     }
 
-    // this device's whole record goes to the cloud
+    // this device's whole record goes to the cloud, every level's
     public void NPCloudSaveAllData()
     {
         for (int d = 0; d < 2; d++)
         {
             for (int i = 0; i <= DataMgr.Instance.GetMaxLevel(); i++)
             {
-                if (DataMgr.Instance.GetStageStarCount(i, d) > 0)
-                {
-                    SaveNPCloudDataStoryLevelClearInfo(d, i);
-                }
+                SaveNPCloudDataStoryLevelClearInfo(d, i);
             }
         }
         for (int i = 0; i < DataMgr.Instance.GetDefenceModeLevelCount(); i++)
@@ -571,7 +582,7 @@ public class PluginMgr
             for (int i = 0; i <= DataMgr.Instance.GetMaxLevel(); i++)
             {
                 string record = CloudServices.GetString("level_" + d + "_" + i);
-                if (record != null)
+                if (!string.IsNullOrEmpty(record))
                 {
                     string[] values = record.Split(';');
                     DataMgr.Instance.SetClearLevelData(i, int.Parse(values[0]), float.Parse(values[1], CultureInfo.InvariantCulture), d);
