@@ -104,6 +104,14 @@ public static class SceneTable
         {
             Hide(review, "_ratingPopup", "_feedbackPopup");
         }
+        else if (c is SelectLanguageButtonCtrl language)
+        {
+            // the popup's list: a row a language of the language table (English, Korean)
+            Hide(language, "_selectPopup");
+            ButtonScrollAreaMgr languages = language._selectPopup.AddComponent<ButtonScrollAreaMgr>();
+            languages._buttonPrefab.AddComponent<LanguageNameButtonCtrl>();
+            languages._buttonTotalCount = 2;
+        }
         else if (c is TutorialUI tutorial)
         {
             Engine.Placeholders(tutorial, "_tutorialAniPrefabList", 3);

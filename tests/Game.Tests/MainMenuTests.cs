@@ -110,7 +110,9 @@ public class MainMenuOptionTests
         buttons.OnClickSkillButton(0);
         buttons.OnClickSlot(12);
         GameHost.Click("OnClickDetaileButtonType", 1);
-        GameHost.Click("OnClickLanguageButton", 1);
+        // the language popup's second row
+        GameHost.Click("SetActiveSelectPopup", true);
+        Assert.True(Engine.ClickOn(Engine.FindAll<LanguageNameButtonCtrl>().First(l => l.GetButtonPositionIdx() == 1), "OnClick"));
         Assert.Equal("한국어", menu._selectLanguageButton.GetComponent<SelectLanguageButtonCtrl>()._languageNameText.text);
         GameHost.Click("OnClickCloseAreaButton");
 
