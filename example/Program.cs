@@ -7,8 +7,8 @@ using UnityEngine.UI;
 //----------------------------------------
 //  The start: loads the title scene and runs frames; each line read names a button handler (and its
 //  argument), and may name the object it presses first ("LevelButton2: OnClickButton"), delivered to
-//  the scene as that button's click; prints the scene changes and the texts
-//  on the screen. With no input it plays the title through to the main menu.
+//  the scene as that button's click; prints the scene changes and the texts on the screen. With no
+//  input it plays the title through to the main menu.
 //----------------------------------------
 public static class Program
 {
