@@ -1,19 +1,19 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 // The start: the example runs the title through to the main menu; its lines press one object each.
 public class StartTests
 {
-    static string Run(params string[] lines)
+    // what the start prints; it exits 0, the game having logged no error
+    static string Output(Func<int> start)
     {
         TextWriter console = Console.Out;
         StringWriter output = new StringWriter();
         Console.SetOut(output);
         try
         {
-            Assert.Equal(0, Program.Play(lines));
+            Assert.Equal(0, start());
         }
         finally
         {
@@ -22,26 +22,19 @@ public class StartTests
         return output.ToString();
     }
 
+    static string Run(params string[] lines)
+    {
+        return Output(() => Program.Play(lines));
+    }
+
     [Fact]
     public void TheStartRunsTheTitleThroughToTheMainMenu()
     {
         GameHost.Restart();
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
         Console.SetIn(new StringReader(""));
-        int code;
-        try
-        {
-            code = Program.Main(new string[0]);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Equal(0, code);
-        Assert.Contains("== scene scCartoon", output.ToString());
-        Assert.Contains("== scene scMainMenu", output.ToString());
+        string output = Output(() => Program.Main(new string[0]));
+        Assert.Contains("== scene scCartoon", output);
+        Assert.Contains("== scene scMainMenu", output);
     }
 
     [Fact]
