@@ -128,6 +128,15 @@ public class ShopTests
     public void AProductTheTestMarkedBoughtIsGrantedByItsPurchaseAndByRestore()
     {
         GameHost.StartToMainMenu();
+        SIS.DBManager.SetPurchase(DataMgr.Instance.GetSkinMarketID(2));
+        GameHost.Click("OnClickSkinShopButton");
+        GameHost.Click("OnClickSkinLeftButton");
+        Engine.RunSeconds(1.0f);
+        GameHost.Click("OnClickSkinBuyButton");
+        Engine.RunSeconds(1.0f);
+        Assert.Equal("Sniper: purchase complete", PurchaseResult());
+        Assert.True(DataMgr.Instance.GetSkinOpen(2));
+
         SIS.DBManager.SetPurchase(DataMgr.Instance.GetGoldPackID(0));
         GameHost.Click("OnClickAddGoldButton");
         Engine.RunFrame();
