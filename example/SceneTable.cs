@@ -192,7 +192,8 @@ public static class SceneTable
         return ctrl.gameObject;
     }
 
-    // what a level holds where no content is given: one NPC, or one target rod with its board, in front of the hero
+    // what a level holds where no content is given: one NPC, or one target rod with its board, in front of
+    // the hero, and a wall behind that takes the arrows that pass
     static void DefaultContent(InGameMgr level)
     {
         if (level._eInGameMode == InGameMgr.InGameMode.Story)
@@ -202,14 +203,18 @@ public static class SceneTable
         else if (level._eInGameMode == InGameMgr.InGameMode.TargetRange)
         {
             TargetCtrl target = Root("Target", typeof(TargetCtrl)).GetComponent<TargetCtrl>();
-            target.transform.position = new Vector3(0, 0, 10);
-            target.transform.rotation = Quaternion.Euler(0, 180, 0);
             target._targetRodPivot = Root("TargetRod", typeof(Animator), typeof(TargetRodCtrl));
             target._targetRodPivot.transform.SetParent(target.transform);
             GameObject board = Root("Board", typeof(TargetBoardCtrl));
             board.AddComponent<Collider>().isTrigger = true;
             board.transform.SetParent(target._targetRodPivot.transform);
+            // the rod and board stand on the target, as it is placed
+            target.transform.position = new Vector3(0, 0, 10);
+            target.transform.rotation = Quaternion.Euler(0, 180, 0);
         }
+        GameObject wall = Root("Wall", typeof(WallCtrl));
+        wall.AddComponent<Collider>().isTrigger = true;
+        wall.transform.position = new Vector3(0, 0, 20);
     }
 
     static GameObject Root(string name, params System.Type[] components)

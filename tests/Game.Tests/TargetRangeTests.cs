@@ -9,28 +9,22 @@ public class TargetRangeTests
     public void ABoardHitScoresByRingAndTheEndSavesTheBestScore()
     {
         GameHost.StartToMainMenu();
-        GameObject board = null;
-        SceneTable.levelContent = level =>
-        {
-            board = new GameObject("Board");
-            board.transform.position = new Vector3(0, 0, 10);
-            board.transform.rotation = Quaternion.Euler(0, 180, 0);
-            board.AddComponent<Collider>().isTrigger = true;
-            board.AddComponent<TargetBoardCtrl>();
-        };
         GameHost.Click("OnClickTargetRangeMode");
         Engine.RunSeconds(3.0f);
         Assert.Equal("scTarget_1", Engine.currentScene);
         InGameMgr range = InGameMgr.instance;
+        GameObject board = GameHost.Find<TargetBoardCtrl>().gameObject;
         Assert.Equal(30, range.GetHaveArrowCount());
 
         ArrowCtrl arrow = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
-        // the arrow has flown to the board's middle when the physics engine reports it
-        arrow.transform.position = new Vector3(0, arrow.transform.position.y, 9.9f);
+        // the arrow has flown to the board, 0.3 beside its middle, when the physics engine reports it
+        arrow.transform.position = new Vector3(0.3f, arrow.transform.position.y, 9.9f);
         Engine.TriggerEnter(board, arrow.GetComponent<Collider>());
-        Assert.Equal(board.GetComponent<TargetBoardCtrl>().GetScoreWithDistance(0.0f), range.GetModeScore());
+        Assert.Equal(board.GetComponent<TargetBoardCtrl>().GetScoreWithDistance(0.3f), range.GetModeScore());
         Assert.True(arrow.IsHold());
+        // an arrow that passes the board ends at the wall behind
+        Engine.TriggerEnter(GameHost.Find<WallCtrl>().gameObject, LevelContent.Shoot(0, -1)[0].GetComponent<Collider>());
 
         int gold = PluginMgr.Instance.GetGoldSum();
         Engine.RunSeconds(45.0f);
