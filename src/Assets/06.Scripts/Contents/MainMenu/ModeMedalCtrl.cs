@@ -6,7 +6,8 @@ using UnityEngine.UI;
 //----------------------------------------
 public class ModeMedalCtrl : MonoBehaviour
 {
-    // the medal sprites of each mode level (0 story, 1 and 2 the defence levels), rank by rank
+    // the medal sprites, rank by rank, of each mode its callers pass: 0 for the story medal, the defence
+    // difficulty (0 or 1) for a defence medal
     public Sprite[] _medalSprites;
     public int _rankCount = 4;
     public float _changeTime = 0.5f;
