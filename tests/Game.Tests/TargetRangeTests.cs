@@ -13,15 +13,15 @@ public class TargetRangeTests
         Engine.RunSeconds(3.0f);
         Assert.Equal("scTarget_1", Engine.currentScene);
         InGameMgr range = InGameMgr.instance;
-        GameObject board = GameHost.Find<TargetBoardCtrl>().gameObject;
+        TargetBoardCtrl board = GameHost.Find<TargetBoardCtrl>();
         Assert.Equal(30, range.GetHaveArrowCount());
 
         ArrowCtrl arrow = LevelContent.Shoot(0, -1)[0];
         Engine.RunFrame();
         // the arrow has flown to the board, 0.3 beside its middle, when the physics engine reports it
         arrow.transform.position = new Vector3(0.3f, arrow.transform.position.y, 9.9f);
-        Engine.TriggerEnter(board, arrow.GetComponent<Collider>());
-        Assert.Equal(board.GetComponent<TargetBoardCtrl>().GetScoreWithDistance(0.3f), range.GetModeScore());
+        Engine.TriggerEnter(board.gameObject, arrow.GetComponent<Collider>());
+        Assert.Equal(board.GetScoreWithDistance(0.3f), range.GetModeScore());
         Assert.True(arrow.IsHold());
         // an arrow that passes the board ends at the wall behind
         Engine.TriggerEnter(GameHost.Find<WallCtrl>().gameObject, LevelContent.Shoot(0, -1)[0].GetComponent<Collider>());
