@@ -81,6 +81,22 @@ public static class GameHost
         DataMgr.Instance.SaveAllGameData();
     }
 
+    // the scene loaded anew, with what the test sets in it before it wakes (as its scene file would hold it)
+    public static void LoadScene(string scene, Action setUp)
+    {
+        Action<string> build = Engine.sceneBuilder;
+        Engine.sceneBuilder = name =>
+        {
+            build(name);
+            if (name == scene)
+            {
+                setUp();
+            }
+        };
+        Engine.LoadScene(scene);
+        Engine.RunSeconds(2.0f);
+    }
+
     public static T Find<T>() where T : Component
     {
         return Engine.FindAll<T>().First();

@@ -64,6 +64,17 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void AListWhoseStepIsNoExactFloatSettlesOnTheTappedLevelAndPlaysIt()
+    {
+        GameHost.StartToMainMenu();
+        GameHost.ClearLevels(2);
+        // buttons 200.7 apart: three steps make 602.1, a hair short of three times 200.7
+        GameHost.LoadScene("scMainMenu", () => GameHost.Find<LevelButtonScrollPanel>()._buttonWGap = 0.7f);
+        TapTwice(3);
+        Assert.Equal("scStage_4", Engine.currentScene);
+    }
+
+    [Fact]
     public void ChangingTheDifficultyIsSavedAndTheListShowsItsRecords()
     {
         GameHost.StartToMainMenu();

@@ -64,7 +64,20 @@ public class ShopTests
     public void SkinsAreBoughtWithGoldSelectedWhenOwnedAndUnpaidWithMoney()
     {
         GameHost.StartToMainMenu();
+        // the moving-speed gauge: three blocks in one colour
+        BlockGaugeCtrl gauge = null;
+        GameHost.LoadScene("scMainMenu", () =>
+        {
+            GameObject gaugeObject = new GameObject("Gauge");
+            GameHost.Find<MainMenuMgr>()._skinSpeedGauge_Moving = gaugeObject;
+            gauge = gaugeObject.AddComponent<BlockGaugeCtrl>();
+            gauge._maxSlot = 3;
+            gauge._blockColors = new[] { Color.red };
+            gauge._block = new GameObject("Block");
+            gauge._block.AddComponent<Image>();
+        });
         GameHost.Click("OnClickSkinShopButton");
+        Assert.Equal(3, gauge.GetComponentsInChildren<Image>().Count(b => b.color.Equals(Color.red)));
         GameHost.Click("OnClickSkinRightButton");
         Engine.RunSeconds(1.0f);
         GameHost.Click("OnClickSkinBuyGoldButton");

@@ -281,7 +281,8 @@ public class LevelButtonScrollPanel : MonoBehaviour
             {
                 float delta = _buttonW + _buttonWGap;
                 float subtract = Mathf.Abs(_scrollRectRT.anchoredPosition3D.x % delta);
-                if(subtract > 0.05f) 
+                if(subtract > 0.05f && (subtract < delta - 0.05f // a remainder of nearly a whole step is a snapped position (float error)
+                    || _scrollRectRT.anchoredPosition3D.x > 0.0f || _scrollRectRT.anchoredPosition3D.x < -GetButtonXPosInPanel(_endLevelIdx))) 
                 {
                     float x = _scrollRectRT.anchoredPosition3D.x;
                     int index = GetFocusedLevel();
@@ -387,6 +388,7 @@ public class LevelButtonScrollPanel : MonoBehaviour
                     _scrollMoveTouch = false;
                     _scrollInfo.Init();
                     _scrollAutoMoveInfo._isChanging = false;
+                    _scrollLimitMoveInfo._isChanging = false;
                     _touchInfo._startX = convertedTouchInfo._position.x;
                     _touchInfo._startY = convertedTouchInfo._position.y;
                     _touchInfo._beforeX = convertedTouchInfo._position.x;

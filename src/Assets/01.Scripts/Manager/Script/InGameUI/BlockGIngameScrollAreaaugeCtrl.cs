@@ -35,7 +35,7 @@ public class BlockGaugeCtrl : MonoBehaviour
             _blockGauge[i] = child;
 
             Image childImage = child.GetComponent<Image>();
-            childImage.color = _blockColors[i / (_blockColors.Length + 1)];
+            childImage.color = _blockColors[i * _blockColors.Length / _maxSlot];
         }
 
         SetCount(_count);

@@ -362,7 +362,7 @@ public class ButtonScrollAreaMgr : MonoBehaviour
         {
             if (_centerStart)
             {
-                return new Vector3(0.0f, -(_upDownGab + _buttonSize.y * 0.5f + (_buttonSize.y + _buttonGab) * idx));
+                return new Vector3(0.0f, -(_scrollRectRT.rect.height * 0.5f - _buttonSize.y * 0.5f + _upDownGab + _buttonSize.y * 0.5f + (_buttonSize.y + _buttonGab) * idx));
             }
 
             return new Vector3(0.0f, -(_upDownGab + _buttonSize.y * 0.5f + (_buttonSize.y + _buttonGab) * idx));
@@ -385,7 +385,7 @@ public class ButtonScrollAreaMgr : MonoBehaviour
         {
             float y = _buttonObjectInfo[buttonArrIdx].rt.anchoredPosition3D.y;
             y += _contentViewRT.anchoredPosition3D.y;
-            y -= _scrollRectRT.rect.height * 0.5f;               //ScrollRect가 화면에 보여지는 영역
+            y += _scrollRectRT.rect.height * 0.5f;               //ScrollRect가 화면에 보여지는 영역
 
             return y;
         }
@@ -437,7 +437,7 @@ public class ButtonScrollAreaMgr : MonoBehaviour
 
             if (_centerStart)
             {
-                allOffset += _scrollRectRT.rect.width - buttonSizeOffset;
+                allOffset += (_direction == ScrollDirection.H ? _scrollRectRT.rect.width : _scrollRectRT.rect.height) - buttonSizeOffset;
             }
 
             if (_direction == ScrollDirection.H)
@@ -465,6 +465,18 @@ public class ButtonScrollAreaMgr : MonoBehaviour
         {
             _buttonTotalCount = count;
             _contentViewSet = false;
+
+            //buttons already made: make them again for the new count
+            if (_buttonObjectInfo != null)
+            {
+                for (int i = 0; i < _buttonObjectInfo.Length; i++)
+                {
+                    Destroy(_buttonObjectInfo[i].button);
+                }
+                _buttonObjectInfo = null;
+                _screenButtonMaxCount = GetButtonCountInPage() + 2;
+                Start();
+            }
         }
         
     }
