@@ -489,7 +489,10 @@ public class StoryLevelTests
 
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], level.GetNPCCtrl(1));
         Assert.True(Social.achievements.ContainsKey("ACH_DISTANCE"));
-        Engine.RunSeconds(10.0f);
+        Engine.RunSeconds(3.0f);
+        // a tap before the result's effect has finished shows no ad and leaves the button for later
+        GameHost.Click("OnClickGoldx2Button");
+        Engine.RunSeconds(7.0f);
         gold = PluginMgr.Instance.GetGoldSum();
         GameHost.Click("OnClickGoldx2Button");
         Engine.RunSeconds(2.0f);

@@ -214,6 +214,7 @@ public class DailyRewardPopupCtrl : MonoBehaviour
             }
             else {
                 PluginMgr.Instance.DeleteNoticeAdClose(CompleteBonusGold);
+                _bonusGoldGot = false;
             }
         }
     }
@@ -233,6 +234,7 @@ public class DailyRewardPopupCtrl : MonoBehaviour
         AfterAd();
 
         PluginMgr.Instance.DeleteNoticeAdClose(CompleteBonusGold);
+        PluginMgr.Instance.DeleteNoticeAdRewarded(BonusAdsEnd);
 
         if (_bonusGoldAdEnd)
         {

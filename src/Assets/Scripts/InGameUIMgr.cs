@@ -615,6 +615,7 @@ public class InGameUIMgr : MonoBehaviour
 
 	public void AfterEndAdPopup()
 	{
+		PluginMgr.Instance.DeleteNoticeAdRewarded(NoticeAdRewarded);
 		InGameMgr.instance.SetPause(false);
 		InGameMgr.instance.PlayBGM();
 	}
@@ -3006,19 +3007,18 @@ public class InGameUIMgr : MonoBehaviour
 	{
 		if (!_goldX2Complete)
 		{
-			_goldX2Complete = true;
 			if (InGameMgr.instance.NowDefenceMode())
 			{
 				if (_modeRecordChangeInfo.state == ModeRecordChangeInfo.ModeRecordChangeState.End)
 				{
-					StartRewardAd(NoticeGoldX2AdClose);
+					_goldX2Complete = StartRewardAd(NoticeGoldX2AdClose);
 				}
 			}
 			else
 			{
 				if (_clearEffectDone)
 				{
-					StartRewardAd(NoticeGoldX2AdClose);
+					_goldX2Complete = StartRewardAd(NoticeGoldX2AdClose);
 				}
 			}
 		}
