@@ -24,6 +24,7 @@ public class SkillOpenEffectCtrl : MonoBehaviour
 
     public void SetActiveEffect(bool active)
     {
+        _openAniEnd = false;
         gameObject.SetActive(active);
     }
 

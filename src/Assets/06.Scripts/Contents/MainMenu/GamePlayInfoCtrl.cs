@@ -185,6 +185,7 @@ public class GamePlayInfoCtrl : MonoBehaviour
                 _storyNextMedalTextCtrl.font = DataMgr.Instance._multiLangMgr.GetFont();
                 _storyNextMedalText.SetActive(true);
                 _storyHighestMedalText.SetActive(false);
+                _storyMedalCtrl.SetIconImg(totalMedal + 1, 0);
                 _storyMedalInfo.SetActive(true);
             }
             else

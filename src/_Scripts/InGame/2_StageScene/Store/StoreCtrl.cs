@@ -304,7 +304,7 @@ public class StoreCtrl : MonoBehaviour
         // 가운데 오름차순으로 아이템을 넣어보자. 먼저 0번째 아이템 x좌표.
         float posX = -((_xCount - 1) * 0.5f * _itemGabX + _xCount * 0.5f * _itemSize.x) + _itemSize.x * 0.5f;
 
-        int yCount = DataMgr.Instance.GetGoldPackListCount() / _xCount;
+        int yCount = (DataMgr.Instance.GetGoldPackListCount() + _xCount - 1) / _xCount;
 
         // 0번째 아이템 y 좌표. 오프셋 20.
         float posY = 20 + (0.5f * (yCount - 1) * _itemGabY + 0.5f * yCount * _itemSize.y) - _itemSize.y * 0.5f;
