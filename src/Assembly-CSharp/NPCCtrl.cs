@@ -443,7 +443,7 @@ public class NPCCtrl : MonoBehaviour
         this.SetActivLineOfSight(false);
         this._defenceChaseTargetInfo.Reset(targetPositions);
         base.transform.position = startPosition;
-        if (this._defenceChaseTargetInfo.targetCount == 0)
+        if (this._defenceChaseTargetInfo.targetCount != 0)
         {
             base.transform.LookAt(this._defenceChaseTargetInfo.targetPositions[0]);
         }
@@ -679,7 +679,7 @@ public class NPCCtrl : MonoBehaviour
     public void ChangeGameSpeed(float speed)
     {
         this._animator.speed = this._beforeAniSpeed * speed;
-        this._nvAgent.acceleration = this._nvAgentPureInfo.acceleration;
+        this._nvAgent.acceleration = this._nvAgentPureInfo.acceleration * speed;
         this._nvAgent.speed = this._nvAgentPureInfo.speed * speed;
         this._nvAgent.angularSpeed = this._nvAgentPureInfo.angularSpeed * speed;
     }
@@ -718,7 +718,7 @@ public class NPCCtrl : MonoBehaviour
         {
             this._nvAgent.isStopped = true;
         }
-        this._beforeAniSpeed = this._animator.speed;
+        this._beforeAniSpeed = this._animator.speed / InGameMgr.instance.GetGameSpeed();
         this._animator.speed = 0f;
     }
 
@@ -943,7 +943,7 @@ public class NPCCtrl : MonoBehaviour
         this._nowRebirth = false;
         base.transform.position = this._rebirthPosition;
         this._isDead = false;
-        this.SetDeadID(-1);
+        this._deadID = -1;
         if (this._underCollider != null)
         {
             this._underCollider.SetActive(true);

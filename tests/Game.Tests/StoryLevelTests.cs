@@ -81,6 +81,19 @@ public class StoryLevelTests
         // pulled toward +x, the hero turns and shoots toward -x
         Assert.Equal(270.0f, GameHost.Find<PlayerCtrl>().transform.eulerAngles.y, 0);
         Assert.True(shot[0].GetComponent<Rigidbody>().velocity.x < -1.0f);
+
+        // a dodge back to a tilted hide point keeps its tilt; drawing again in it turns the hero back the way it aimed
+        PlayerCtrl hero = GameHost.Find<PlayerCtrl>();
+        Animator animator = hero.GetComponent<Animator>();
+        hero._hidePosition.transform.rotation = Quaternion.Euler(10, 0, 0);
+        PlayerState_DodgeBackward dodge = new PlayerState_DodgeBackward();
+        dodge.OnStateEnter(animator, LevelContent.State, 0);
+        Engine.RunSeconds(0.5f);
+        dodge.OnStateUpdate(animator, LevelContent.State, 0);
+        Assert.Equal(10.0f, hero.transform.eulerAngles.x, 1);
+        hero.SetActiveTrajectoryLine(true);
+        new PlayerState_WalkForward().OnStateEnter(animator, LevelContent.State, 0);
+        Assert.Equal(270.0f, hero.transform.eulerAngles.y, 0);
     }
 
     [Fact]
@@ -183,6 +196,12 @@ public class StoryLevelTests
         GameHost.Click("OnClickResumeButton");
         Engine.RunSeconds(1.0f);
         Assert.True(level.GetPlayTime() > played);
+        // a pause in slowed time: the NPCs' animation is back to its speed once the time is
+        level.SetGameSpeedWithoutPC(0.5f);
+        GameHost.Click("OnClickMenuButton");
+        GameHost.Click("OnClickResumeButton");
+        level.SetGameSpeedWithoutPC(1.0f);
+        Assert.Equal(1.0f, level.GetNPCCtrl(0).GetComponent<Animator>().speed);
 
         // the in-game options are the game's options
         GameHost.Click("OnClickMenuButton");
@@ -558,10 +577,15 @@ public class StoryLevelTests
         NPCCtrl leader = InGameMgr.instance.GetNPCCtrl(1);
         LevelContent.Hit(LevelContent.Shoot(0, -1)[0], dead);
         Engine.RunSeconds(1.0f);
+        int firstDeath = dead.GetDeadID();
         NPCState_Spell spell = new NPCState_Spell();
         spell.OnStateEnter(leader.GetComponent<Animator>(), new AnimatorStateInfo { length = 2.0f }, 0);
         Engine.RunSeconds(4.0f);
         Assert.False(dead._isDead);
+        // killed again, its death is the new arrow's
+        LevelContent.Hit(LevelContent.Shoot(0, -1)[0], dead);
+        Assert.True(dead._isDead);
+        Assert.NotEqual(firstDeath, dead.GetDeadID());
     }
 
     // an NPC that patrols between two points, out of the hero's sight
@@ -603,6 +627,10 @@ public class StoryLevelTests
         float yaw = npc.transform.eulerAngles.y;
         AwakeUntil(awake, npc, () => Mathf.Abs(npc.transform.eulerAngles.y - yaw) > 10.0f);
         Assert.True(Mathf.Abs(npc.transform.eulerAngles.y - yaw) > 10.0f);
+        // it sweeps around standing: the turning blend, not the walking one
+        Animator animator = npc.GetComponent<Animator>();
+        Assert.Equal(0.0f, (float)animator.parameters["fMoveV"]);
+        Assert.Equal(1.0f, Mathf.Abs((float)animator.parameters["fRotateV"]));
         AwakeUntil(awake, npc, () => npc.GetPosition().x < 0.0f);
         Assert.True(npc.GetPosition().x < 0.0f);
     }

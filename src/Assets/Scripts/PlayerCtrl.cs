@@ -430,7 +430,7 @@ public class PlayerCtrl : MonoBehaviour
         _bDragForward = false;
         SetRotationPossible(false);
         _bIsFirstAngleSet = true;
-        _targetAngle = transform.rotation.y;
+        _targetAngle = transform.rotation.eulerAngles.y;
         _targetAngleInterval = 0.0f;
         _movingTime = 0.0f;
 

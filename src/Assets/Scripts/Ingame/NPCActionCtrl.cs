@@ -223,7 +223,7 @@ public class NPCActionCtrl
                     _eCurrentTargetAngle = NPCCtrl.NPCTargetIdx.Start;
                     StartVigilance();
                     _stayTime = _npcCtrl._arrTargetPointInfo[_currentTartgetPointIdx].fStayTime;
-					SetAwakeAniBlendValue(true, false);
+					SetAwakeAniBlendValue(false, true);
 				}
                 break;
 			case NPCMoveState.Stay:
@@ -508,7 +508,7 @@ public class NPCActionCtrl
             moveChangeValue = 0.0f;
             _npcCtrl.SetAnimationSpeed(1);
         }
-        if (_awakeBlendSmoothMove._targetV != moveChangeValue && _awakeBlendSmoothMove._currentV != moveChangeValue)
+        if (_awakeBlendSmoothMove._targetV != moveChangeValue)
 		{
 			_awakeBlendSmoothMove._isChanging = true;
 			_awakeBlendSmoothMove._targetV = moveChangeValue;
@@ -527,7 +527,7 @@ public class NPCActionCtrl
         {
 			rotateChangeValue = -1.0f;
         }
-		if (_awakeBlendSmoothRotate._targetV != rotateChangeValue && _awakeBlendSmoothRotate._currentV != rotateChangeValue)
+		if (_awakeBlendSmoothRotate._targetV != rotateChangeValue)
 		{
 			_awakeBlendSmoothRotate._isChanging = true;
 			_awakeBlendSmoothRotate._targetV = rotateChangeValue;

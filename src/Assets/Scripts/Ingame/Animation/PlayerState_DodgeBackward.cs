@@ -44,7 +44,7 @@ public class PlayerState_DodgeBackward : StateMachineBehaviour
 
             float yAngle = _yStartAngle + _returnAngle * patternValue;
 
-			_pcCtrl.SetPositionAndRotation(_pcCtrl._firePosition.transform.position + _pcCtrl.GetHideToFirePos() * patternValue, Quaternion.Euler(_pcCtrl._hidePosition.transform.rotation.x, yAngle, _pcCtrl._hidePosition.transform.rotation.z));
+			_pcCtrl.SetPositionAndRotation(_pcCtrl._firePosition.transform.position + _pcCtrl.GetHideToFirePos() * patternValue, Quaternion.Euler(_pcCtrl._hidePosition.transform.rotation.eulerAngles.x, yAngle, _pcCtrl._hidePosition.transform.rotation.eulerAngles.z));
 		}
     }
 

@@ -154,7 +154,7 @@ public class WifeCtrl : MonoBehaviour
     public void Pause()
     {
         _bNowPause = true;
-        _beforeAniSpeed = _animator.speed;
+        _beforeAniSpeed = _animator.speed / InGameMgr.instance.GetGameSpeed();
         _animator.speed = 0;
 
         _nvAgentBeforeStop = _nvAgent.isStopped;
@@ -163,7 +163,7 @@ public class WifeCtrl : MonoBehaviour
     public void Resume()
     {
         _bNowPause = false;
-        _animator.speed = _beforeAniSpeed;
+        _animator.speed = _beforeAniSpeed * InGameMgr.instance.GetGameSpeed();
         _nvAgent.isStopped = _nvAgentBeforeStop;
     }
 
