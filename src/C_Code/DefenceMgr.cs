@@ -418,7 +418,7 @@ public class DefenceMgr : MonoBehaviour
 
             if (_mobGeneratorInfo.mobGenCount == 1)
             {
-                numberOfMobs *= (int)(DataMgr.Instance.GetDef2BData(DefenceLevel2BalanceInfo.DataType.PhaseInfo, (int)DefenceLevel2BalanceInfo.PhaseInfo.BigWaveRatio) * 0.1f);
+                numberOfMobs = (int)(numberOfMobs * DataMgr.Instance.GetDef2BData(DefenceLevel2BalanceInfo.DataType.PhaseInfo, (int)DefenceLevel2BalanceInfo.PhaseInfo.BigWaveRatio) * 0.1f);
             }
 
             numberOfMobs += (int)(_mobGeneratorInfo.currentPhaseIdx * DataMgr.Instance.GetDef2BData(DefenceLevel2BalanceInfo.DataType.MobCountInfo, (int)DefenceLevel2BalanceInfo.MobCountInfo.AddMobProgress) * 0.01f);

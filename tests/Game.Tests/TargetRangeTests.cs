@@ -43,7 +43,7 @@ public class TargetRangeTests
     public void TargetsMoveAlongTheirPointsAndCurvesAndRise()
     {
         GameHost.StartToMainMenu();
-        TargetCtrl walker = null, flyer = null;
+        TargetCtrl walker = null, flyer = null, stayer = null;
         SceneTable.levelContent = level =>
         {
             walker = new GameObject("Walker").AddComponent<TargetCtrl>();
@@ -53,6 +53,12 @@ public class TargetRangeTests
             walker._movingInfo.pointArr = new[] { Point(new Vector3(-3, 0, 12)), Point(new Vector3(3, 0, 12)) };
             walker._movingInfo.speed = 2.0f;
             walker._movingInfo.repeat = true;
+            // a repeating walk of one point goes there and stays
+            stayer = new GameObject("Stayer").AddComponent<TargetCtrl>();
+            stayer._movingEnable = true;
+            stayer._movingInfo.pointArr = new[] { Point(new Vector3(5, 0, 12)) };
+            stayer._movingInfo.speed = 10.0f;
+            stayer._movingInfo.repeat = true;
 
             flyer = new GameObject("Flyer").AddComponent<TargetCtrl>();
             GameObject curve = Point(new Vector3(0, 0, 15));
@@ -68,5 +74,6 @@ public class TargetRangeTests
         Assert.NotEqual(-3.0f, walker.transform.position.x);
         // the curve's target has flown its Bezier curve to the end in its time
         Assert.Equal(new Vector3(4, 0, 15), flyer.transform.position);
+        Assert.Equal(new Vector3(5, 0, 12), stayer.transform.position);
     }
 }

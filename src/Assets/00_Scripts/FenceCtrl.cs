@@ -33,7 +33,9 @@ public class FenceCtrl : MonoBehaviour {
         _isBroken = true;
         for (int i = 0; i < _collisionNPCList.Count; i++) {
             NPCCtrl npcCtrl = InGameMgr.instance.GetNPCCtrl(_collisionNPCList[i]);
-            npcCtrl._nvAgent.isStopped = false;
+            if (npcCtrl._nvAgent.enabled) {
+                npcCtrl._nvAgent.isStopped = false;
+            }
             npcCtrl.RemoveNoticeNPCDie(NPCDie);
         }
     }

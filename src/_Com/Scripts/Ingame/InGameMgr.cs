@@ -2093,13 +2093,13 @@ public class InGameMgr : MonoBehaviour
                                 useArrow += DataMgr.Instance.GetGameSettingData((int)GameConstData.GameSettingData.StoryMode_ContinueArrow);
                             }
                             float playTime = this._playTime.GetValue();
-                            int starCount = 1 + DataMgr.Instance.GetStageAddStarCount(this.GetCurrentLevel(), this.GetMaxArrowCount() - this.GetHaveArrowCount(), this.GetPlayTime());
+                            int starCount = 1 + DataMgr.Instance.GetStageAddStarCount(this.GetCurrentLevel(), useArrow, this.GetPlayTime());
                             DataMgr.Instance.ResetFailCancelSum(this._currentLevel);
 
                             DataMgr.Instance.SaveCompleteLevel(this._currentLevel, -1);
                             DataMgr.Instance.SavePlayerData();
 
-                            MyGameCenterMgr.Instance.CheckAchievementType(AchievementData.AchieveType.LevelClear_Arrow, this._currentLevel, this.GetMaxArrowCount() - this.GetHaveArrowCount());
+                            MyGameCenterMgr.Instance.CheckAchievementType(AchievementData.AchieveType.LevelClear_Arrow, this._currentLevel, useArrow);
                             MyGameCenterMgr.Instance.CheckAchievementType(AchievementData.AchieveType.LevelClear_Time, this._currentLevel, (int)System.Math.Ceiling(this._playTime.GetValue()));
                             this.RequestCompleteData(failCount, cancelCount, useArrow, playTime, starCount);
                         }

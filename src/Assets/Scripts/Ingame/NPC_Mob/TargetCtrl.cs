@@ -196,7 +196,7 @@ public class TargetCtrl : MonoBehaviour
                                 if (_movingInfo.repeat)
                                 {
                                     _movingInfo.goEnd = false;
-                                    _movingInfo.currentPointIdx--;
+                                    _movingInfo.currentPointIdx = Mathf.Max(_movingInfo.currentPointIdx - 1, 0);
                                 }
                                 else
                                 {
@@ -215,7 +215,7 @@ public class TargetCtrl : MonoBehaviour
                                 if (_movingInfo.repeat)
                                 {
                                     _movingInfo.goEnd = true;
-                                    _movingInfo.currentPointIdx++;
+                                    _movingInfo.currentPointIdx = Mathf.Min(_movingInfo.currentPointIdx + 1, _movingInfo.pointArr.Length - 1);
                                 }
                                 else
                                 {

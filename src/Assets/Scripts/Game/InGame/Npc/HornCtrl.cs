@@ -87,6 +87,7 @@ public class HornCtrl : MonoBehaviour
         switch (state)
         {
             case HornState.Normal:               
+                SetHornScale(1f);
                 break;
 
             case HornState.Broken:
