@@ -51,7 +51,7 @@ public static class Program
             int colon = line.IndexOf(':');
             string target = colon < 0 ? null : line.Substring(0, colon).Trim();
             string[] parts = line.Substring(colon + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            int count = Engine.ClickNamed(target, parts[0], parts.Skip(1).ToArray());
+            int count = parts.Length == 0 ? 0 : Engine.ClickNamed(target, parts[0], parts.Skip(1).ToArray());
             Console.WriteLine("> " + line + (count == 0 ? " (nothing took it)" : ""));
             Engine.RunSeconds(_settleSeconds);
             PrintScreen();

@@ -33,6 +33,8 @@ public class DataTests
         Dictionary<int, DefenceMobPatternInfo> patterns = null;
         ResourceTableData.LoadDefenceModePatternInfo(ref patterns);
         Assert.Equal(Rows("s_defenceMobPattern"), patterns.Count);
+        // a pattern's areas end at its first empty one
+        Assert.Single(patterns[0].movingAreaList);
         DefenceLevel2BalanceInfo balance = new DefenceLevel2BalanceInfo();
         ResourceTableData.LoadDefenceLevel2Balance(ref balance);
         Assert.Equal(Rows("s_def2b"), balance.dataInfo.Length);

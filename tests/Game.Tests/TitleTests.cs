@@ -28,6 +28,15 @@ public class TitleTests
         Assert.Equal(0, PluginMgr.Instance.GetTodayRewardIdx());
         Assert.Equal(100, title._loadingNumber.GetComponent<MyNumber>().GetNumber());
         Assert.True(title._touchScreen.activeSelf);
+
+        // a hard-mode file cut short loses only its own records: the easy ones loaded before it stay
+        DataMgr.Instance.SetClearLevelData(0, 3, 20.0f, 0);
+        DataMgr.Instance.SaveAllGameData();
+        string hard = Path.Combine(Application.persistentDataPath, "GD.dat");
+        File.WriteAllBytes(hard, File.ReadAllBytes(hard).Take(24).ToArray());
+        Boot(true);
+        Assert.Equal(3, DataMgr.Instance.GetStageStarCount(0, 0));
+        Assert.Equal(0, DataMgr.Instance.GetLastClearLevel());
     }
 
     [Fact]

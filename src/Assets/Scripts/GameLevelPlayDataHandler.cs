@@ -244,7 +244,7 @@ public class FileSaveData {
 
 			return;
 		}catch (System.Exception e) {
-			ResetGD();
+			Debug.Log(e.Message + "\n Cannot save game data file.");
 			return;
 		}finally {
 			bw.Close();
@@ -275,6 +275,7 @@ public class FileSaveData {
 		BinaryReader br;
 		CryptoStream cs;
 		FileStream file;
+		int lastClearLevel = _levelPlayDataHead._nLastClearLevel.GetValue();
 		
 		try{
 			if(difficulty == 0){
@@ -330,7 +331,11 @@ public class FileSaveData {
 			br.Close();
 			cs.Close();
 			file.Close();
+			// the other difficulty's file loaded sound: keep what it holds
+			LevelPlayData[] otherLevels = _arrLevelPlayData[1 - difficulty];
 			ResetGD();
+			_arrLevelPlayData[1 - difficulty] = otherLevels;
+			SetLasteClearLevel(lastClearLevel);
 			SaveAllGameData(difficulty);
 			return;
 		}finally {

@@ -822,7 +822,7 @@ public static class ResourceTableData
 
 					if(tmpAreaInfoArr[j].areaType == DefenceModeAreaInfo.AreaType.Empty)
 					{
-						nAreaCount = j;
+						nAreaCount = Mathf.Min(nAreaCount, j);
 					}
 				}				
 
