@@ -289,7 +289,7 @@ public class FileSaveData {
 			crypt.Key = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			crypt.IV = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			
-			cs= new CryptoStream((Stream)file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
+			cs= new CryptoStream(file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
 			br = new BinaryReader(cs);
 		}catch (System.Exception e) {
 			return;
@@ -526,7 +526,7 @@ public class FileSaveData {
 			crypt.Key = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			crypt.IV = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			
-			cs= new CryptoStream((Stream)file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
+			cs= new CryptoStream(file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
 			br = new BinaryReader(cs);
 		}catch (System.Exception e) {
 			return;
@@ -649,7 +649,7 @@ public class FileSaveData {
 			crypt.Key = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			crypt.IV = ASCIIEncoding.ASCII.GetBytes(m_sFileDataEncryptionKey);
 			
-			cs= new CryptoStream((Stream)file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
+			cs= new CryptoStream(file, crypt.CreateDecryptor(), CryptoStreamMode.Read);
 			br = new BinaryReader(cs);
 		}catch (System.Exception e) {
 			return;

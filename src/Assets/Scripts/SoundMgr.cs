@@ -16,8 +16,8 @@ using System.Collections.Generic;
 
 		private AudioSource						_audioBGM							= null;
 
-		private int[] 							_addList							= new int[30];
-		private float[]							_addListVolume						= new float[30];
+		private int[] 							_addList							= new int[_maxFXCount];
+		private float[]							_addListVolume						= new float[_maxFXCount];
 		private	int								_addCount							= 0;
 	
 		private int								_currentBGMID						= 0;
@@ -43,14 +43,14 @@ using System.Collections.Generic;
 		public const int		FX_GOLD_INSERT					= 13004;
 	}
 
-	public static class SE_List
+	public enum SE_List
 	{
-		public const int		SE_KILL_ARROW					= 11011;
+		SE_KILL_ARROW					= 11011,
 	}
 
-	public static class ActiveFXSoundUintType
+	public enum ActiveFXSoundUintType
 	{
-		public const int		GoldCoin						= 1;
+		GoldCoin						= 1,
 	}
 
 	public SoundMgr()
@@ -59,7 +59,7 @@ using System.Collections.Generic;
 
 	public static new SoundMgr Instance
 	{
-		get { return (SoundMgr)mInstance; }
+		get { return mInstance; }
 		set { mInstance = value; }
 	}
 
