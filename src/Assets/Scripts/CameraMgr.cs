@@ -263,7 +263,7 @@ public class CameraMgr
         _shakeCurrentTime = 0.0f;
 
         //최초 시작
-        SetShakeOneCicleTarget((int)_shakeCurrentCount);
+        SetShakeOneCicleTarget(_shakeCurrentCount);
 
         _bShake = true;
     }
@@ -283,8 +283,8 @@ public class CameraMgr
             //방향만 구한다.
             Vector2 nv = new Vector2(MyUtil.GetNomalizeV(_shakeTargetOffset.x), MyUtil.GetNomalizeV(_shakeTargetOffset.y));
 
-            float chkCount = (float)currentCount;
-            float maxCount = (float)_shakeCycleCount;
+            float chkCount = currentCount;
+            float maxCount = _shakeCycleCount;
             float r = 1.0f;
 
             switch (_eShakeDecreaseType)

@@ -297,7 +297,7 @@ public class InGameMgr : MonoBehaviour
 
         if (selectSkin != 0)
         {
-            GameObject pc = GameObject.Instantiate(_playerSkinListMgr.GetInGamePCSkinPrefab(selectSkin), this._playerObject.transform.parent) as GameObject;
+            GameObject pc = GameObject.Instantiate(_playerSkinListMgr.GetInGamePCSkinPrefab(selectSkin), this._playerObject.transform.parent);
             
             pc.transform.position = this._playerCtrl._hidePosition.transform.position;
             pc.transform.rotation = this._playerTr.rotation;
@@ -604,7 +604,7 @@ public class InGameMgr : MonoBehaviour
         {
             if (this.GetSpecialEffectCurrentGame((SpecialEffectType)i) && this._specialEffectPrefabArr[i] != null)
             {
-                this._specialEffectObjectArr[i] = Instantiate(this._specialEffectPrefabArr[i]) as GameObject;
+                this._specialEffectObjectArr[i] = Instantiate(this._specialEffectPrefabArr[i]);
                 this._specialEffectObjectArr[i].transform.position = new Vector3(this._playerTr.position.x, this._specialEffectObjectArr[i].transform.position.y, this._playerTr.position.z);
 
                 switch ((SpecialEffectType)i)

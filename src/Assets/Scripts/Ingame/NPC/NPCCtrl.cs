@@ -156,45 +156,45 @@ public class NPCCtrl : MonoBehaviour
 
     private void InitFootMakrPool()
     {
-        int num = 0;
+        int footMarkCount = 0;
         if (InGameMgr.instance._eInGameMode == InGameMgr.InGameMode.Story)
         {
             if (this._startState != NPCCtrl.NPCState.Sleep)
             {
                 if (this._eAwakePattern == NPCCtrl.NPCAwakePattern.Patrol)
                 {
-                    float num2 = Vector3.Distance(this._startPointObject.transform.position, this._endPointObject.transform.position);
-                    num = (int)(num2 / 0.5f) * 2;
-                    if (num < 10)
+                    float patrolDistance = Vector3.Distance(this._startPointObject.transform.position, this._endPointObject.transform.position);
+                    footMarkCount = (int)(patrolDistance / 0.5f) * 2;
+                    if (footMarkCount < 10)
                     {
-                        num = 10;
+                        footMarkCount = 10;
                     }
                 }
                 else if (this._eAwakePattern == NPCCtrl.NPCAwakePattern.Vigilance)
                 {
-                    num = 4;
+                    footMarkCount = 4;
                 }
                 else if (this._viewSight || this._startState == NPCCtrl.NPCState.Chase)
                 {
-                    num = 10;
+                    footMarkCount = 10;
                 }
             }
             else if (this._eAwakePattern == NPCCtrl.NPCAwakePattern.Patrol)
             {
-                num = 10;
+                footMarkCount = 10;
             }
             else
             {
-                num = 4;
+                footMarkCount = 4;
             }
         }
         else
         {
-            num = 5;
+            footMarkCount = 5;
         }
-        if (num > 0)
+        if (footMarkCount > 0)
         {
-            this._footMarkPool = new GameObject[num];
+            this._footMarkPool = new GameObject[footMarkCount];
             for (int i = 0; i < this._footMarkPool.Length; i++)
             {
                 this._footMarkPool[i] = UnityEngine.Object.Instantiate<GameObject>(this._footMarkObject, base.transform.parent);
@@ -291,37 +291,37 @@ public class NPCCtrl : MonoBehaviour
     {
         if (this._startPointObject != null)
         {
-            TargetPointInfo component = this._startPointObject.GetComponent<TargetPointInfo>();
+            TargetPointInfo startPointInfo = this._startPointObject.GetComponent<TargetPointInfo>();
             this._arrTargetPointInfo[0].vPoint = this._startPointObject.transform.position;
-            this._arrTargetPointInfo[0].fSpeed = component._speed * DataMgr.Instance.GetDifficultySpeedRatio();
-            this._arrTargetPointInfo[0].fRotationSpeed = component._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
-            this._arrTargetPointInfo[0].fAngleStart = this._startPointObject.transform.eulerAngles.y + component._angleStart;
-            this._arrTargetPointInfo[0].fAngleEnd = this._startPointObject.transform.eulerAngles.y + component._angleEnd;
-            this._arrTargetPointInfo[0].fStayTime = component._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
+            this._arrTargetPointInfo[0].fSpeed = startPointInfo._speed * DataMgr.Instance.GetDifficultySpeedRatio();
+            this._arrTargetPointInfo[0].fRotationSpeed = startPointInfo._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
+            this._arrTargetPointInfo[0].fAngleStart = this._startPointObject.transform.eulerAngles.y + startPointInfo._angleStart;
+            this._arrTargetPointInfo[0].fAngleEnd = this._startPointObject.transform.eulerAngles.y + startPointInfo._angleEnd;
+            this._arrTargetPointInfo[0].fStayTime = startPointInfo._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
             this._npcTr.position = this._startPointObject.transform.position;
             this._npcTr.rotation = this._startPointObject.transform.rotation;
             if (this._endPointObject != null)
             {
-                TargetPointInfo component2 = this._endPointObject.GetComponent<TargetPointInfo>();
+                TargetPointInfo endPointInfo = this._endPointObject.GetComponent<TargetPointInfo>();
                 this._arrTargetPointInfo[1].vPoint = this._endPointObject.transform.position;
-                this._arrTargetPointInfo[1].fSpeed = component2._speed * DataMgr.Instance.GetDifficultySpeedRatio();
-                this._arrTargetPointInfo[1].fRotationSpeed = component2._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
-                this._arrTargetPointInfo[1].fAngleStart = this._endPointObject.transform.eulerAngles.y + component2._angleStart;
-                this._arrTargetPointInfo[1].fAngleEnd = this._endPointObject.transform.eulerAngles.y + component2._angleEnd;
-                this._arrTargetPointInfo[1].fStayTime = component2._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
+                this._arrTargetPointInfo[1].fSpeed = endPointInfo._speed * DataMgr.Instance.GetDifficultySpeedRatio();
+                this._arrTargetPointInfo[1].fRotationSpeed = endPointInfo._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
+                this._arrTargetPointInfo[1].fAngleStart = this._endPointObject.transform.eulerAngles.y + endPointInfo._angleStart;
+                this._arrTargetPointInfo[1].fAngleEnd = this._endPointObject.transform.eulerAngles.y + endPointInfo._angleEnd;
+                this._arrTargetPointInfo[1].fStayTime = endPointInfo._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
             }
             if (this._exPositionArr != null)
             {
-                TargetPointInfo component3;
+                TargetPointInfo exPointInfo;
                 for (int i = 0; i < this._exPositionArr.Length; i++)
                 {
-                    component3 = this._exPositionArr[i].GetComponent<TargetPointInfo>();
+                    exPointInfo = this._exPositionArr[i].GetComponent<TargetPointInfo>();
                     this._arrTargetPointInfo[2 + i].vPoint = this._exPositionArr[i].transform.position;
-                    this._arrTargetPointInfo[2 + i].fSpeed = component3._speed * DataMgr.Instance.GetDifficultySpeedRatio();
-                    this._arrTargetPointInfo[2 + i].fRotationSpeed = component3._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
-                    this._arrTargetPointInfo[2 + i].fAngleStart = this._exPositionArr[i].transform.eulerAngles.y + component3._angleStart;
-                    this._arrTargetPointInfo[2 + i].fAngleEnd = this._exPositionArr[i].transform.eulerAngles.y + component3._angleEnd;
-                    this._arrTargetPointInfo[2 + i].fStayTime = component3._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
+                    this._arrTargetPointInfo[2 + i].fSpeed = exPointInfo._speed * DataMgr.Instance.GetDifficultySpeedRatio();
+                    this._arrTargetPointInfo[2 + i].fRotationSpeed = exPointInfo._rotationSpeed * DataMgr.Instance.GetDifficultySpeedRatio();
+                    this._arrTargetPointInfo[2 + i].fAngleStart = this._exPositionArr[i].transform.eulerAngles.y + exPointInfo._angleStart;
+                    this._arrTargetPointInfo[2 + i].fAngleEnd = this._exPositionArr[i].transform.eulerAngles.y + exPointInfo._angleEnd;
+                    this._arrTargetPointInfo[2 + i].fStayTime = exPointInfo._stayTime / DataMgr.Instance.GetDifficultySpeedRatio();
                 }
             }
         }
@@ -546,8 +546,8 @@ public class NPCCtrl : MonoBehaviour
         if (this._afterDeadDown._isChanging)
         {
             MyUtil.UpdateValueWithTimeRatio(ref this._afterDeadDown, InGameMgr.instance.GetInGameDeltaTime(false), false);
-            float num = this._afterDeadDown._currentTime / this._afterDeadDown._targetTime;
-            this._bloodDecal.transform.localScale = Vector3.one * this._afterDeadBloodDecalScale * (1f - num);
+            float downRatio = this._afterDeadDown._currentTime / this._afterDeadDown._targetTime;
+            this._bloodDecal.transform.localScale = Vector3.one * this._afterDeadBloodDecalScale * (1f - downRatio);
             base.transform.position = new Vector3(base.transform.position.x, this._afterDeadDown._currentV, base.transform.position.z);
             if (!this._afterDeadDown._isChanging)
             {
@@ -575,20 +575,20 @@ public class NPCCtrl : MonoBehaviour
 
     public Vector3 GetDeadBodyCenter()
     {
-        Vector3 v = this._leftFoot.transform.position - (this._leftFoot.transform.position - this._rightFoot.transform.position) * 0.5f;
-        Vector3 result = this._headModel.transform.position - (this._headModel.transform.position - v) * 0.5f;
+        Vector3 footCenter = this._leftFoot.transform.position - (this._leftFoot.transform.position - this._rightFoot.transform.position) * 0.5f;
+        Vector3 result = this._headModel.transform.position - (this._headModel.transform.position - footCenter) * 0.5f;
         result.y = 0f;
         return result;
     }
 
     public void AddNoticeNPCDie(NPCCtrl.NoticeNPCDie func)
     {
-        this._NoticeNPCDie = (NPCCtrl.NoticeNPCDie)Delegate.Combine(this._NoticeNPCDie, func);
+        this._NoticeNPCDie += func;
     }
 
     public void RemoveNoticeNPCDie(NPCCtrl.NoticeNPCDie func)
     {
-        this._NoticeNPCDie = (NPCCtrl.NoticeNPCDie)Delegate.Remove(this._NoticeNPCDie, func);
+        this._NoticeNPCDie -= func;
     }
 
     public NPCCtrl.NVAgentInfo GetNVAgentPureInfo()
@@ -1393,13 +1393,13 @@ public class NPCCtrl : MonoBehaviour
             if (DataMgr.Instance.GetBloodEffectFlag())
             {
                 Vector3 position = new Vector3(this._headModel.transform.position.x, this._npcTr.position.y + 0.1f, this._headModel.transform.position.z);
-                Quaternion rhs = Quaternion.Euler(90f, 0f, (float)UnityEngine.Random.Range(0, 360));
+                Quaternion decalRotation = Quaternion.Euler(90f, 0f, UnityEngine.Random.Range(0, 360));
                 this._bloodDecal.transform.SetParent(base.transform.parent);
                 this._bloodDecal.SetActive(true);
-                float num = UnityEngine.Random.Range(1f, 2f);
+                float decalScale = UnityEngine.Random.Range(1f, 2f);
                 this._bloodDecal.transform.position = position;
-                this._bloodDecal.transform.rotation = rhs;
-                this._bloodDecal.transform.localScale = Vector3.one * num;
+                this._bloodDecal.transform.rotation = decalRotation;
+                this._bloodDecal.transform.localScale = Vector3.one * decalScale;
             }
             this.SetHeadRbodyHevy();
             InGameMgr.instance.AlertNpcDead(this._npcID);
@@ -1419,8 +1419,8 @@ public class NPCCtrl : MonoBehaviour
     {
         if (this._underShadow.activeSelf)
         {
-            Vector3 v = this._leftFoot.transform.position - (this._leftFoot.transform.position - this._rightFoot.transform.position) * 0.5f;
-            this._underShadow.transform.position = new Vector3(v.x, base.transform.position.y + 0.1f, v.z);
+            Vector3 footCenter = this._leftFoot.transform.position - (this._leftFoot.transform.position - this._rightFoot.transform.position) * 0.5f;
+            this._underShadow.transform.position = new Vector3(footCenter.x, base.transform.position.y + 0.1f, footCenter.z);
         }
     }
 
@@ -1529,18 +1529,18 @@ public class NPCCtrl : MonoBehaviour
 
     public bool GetArrowInBack(ArrowCtrl arrowCtrl)
     {
-        float num = MyUtil.Get2DAngleFromVectorXZ(arrowCtrl.GetForward());
-        float fromFaster = MyUtil.Get2DAngleFromVectorXZ(this._headModel.transform.forward);
-        num = MyUtil.GetVelocityFasterToTarget(fromFaster, num);
-        return num > 50f;
+        float arrowAngle = MyUtil.Get2DAngleFromVectorXZ(arrowCtrl.GetForward());
+        float headAngle = MyUtil.Get2DAngleFromVectorXZ(this._headModel.transform.forward);
+        arrowAngle = MyUtil.GetVelocityFasterToTarget(headAngle, arrowAngle);
+        return arrowAngle > 50f;
     }
 
     public void ReciveEventOnTriggerEnter(Collider coll)
     {
         if (coll.gameObject.tag.Equals("ARROW"))
         {
-            ArrowCtrl component = coll.gameObject.GetComponent<ArrowCtrl>();
-            if (!component.IsHold())
+            ArrowCtrl arrowCtrl = coll.gameObject.GetComponent<ArrowCtrl>();
+            if (!arrowCtrl.IsHold())
             {
                 if (!this._isDead)
                 {
@@ -1549,56 +1549,56 @@ public class NPCCtrl : MonoBehaviour
                     {
                         InGameMgr.instance.SetExplosionWaitTime();
                     }
-                    component.AddHitCount();
-                    this.SetDefenceModeScore(component.GetHitCount(), this._headModel.transform.position, (int)this._defenceModeType, InGameMgr.DeadIDType.Noraml);
-                    bool flag = false;
+                    arrowCtrl.AddHitCount();
+                    this.SetDefenceModeScore(arrowCtrl.GetHitCount(), this._headModel.transform.position, (int)this._defenceModeType, InGameMgr.DeadIDType.Noraml);
+                    bool holdArrow = false;
                     switch (this._npcLookType)
                     {
                     case NPCCtrl.NPCLookType.Normal:
                     case NPCCtrl.NPCLookType.Sense:
                     case NPCCtrl.NPCLookType.Stone:
-                        flag = (component.IsMaxWithAddPenetrateCount() || this._npcDeadEffect == NPCCtrl.NPCDeadEffect.Stone);
-                        this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, flag, false);
-                        if (flag)
+                        holdArrow = (arrowCtrl.IsMaxWithAddPenetrateCount() || this._npcDeadEffect == NPCCtrl.NPCDeadEffect.Stone);
+                        this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, holdArrow, false);
+                        if (holdArrow)
                         {
-                            this.ArrowHold(coll, component);
+                            this.ArrowHold(coll, arrowCtrl);
                         }
                         this.DamageEffect(false);
-                        this.SetDie(coll.gameObject.transform.forward, component.GetID());
+                        this.SetDie(coll.gameObject.transform.forward, arrowCtrl.GetID());
                         break;
                     case NPCCtrl.NPCLookType.Small:
                         this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, false, true);
                         this.DamageEffect(true);
-                        this.SetDie(coll.gameObject.transform.forward, component.GetID());
+                        this.SetDie(coll.gameObject.transform.forward, arrowCtrl.GetID());
                         break;
                     case NPCCtrl.NPCLookType.Big:
                     {
-                        bool flag2 = false;
-                        if (this._hornCtrl.GetState() == HornCtrl.HornState.Broken && this._hornCtrl.GetBrokenArrowID() != component.GetID())
+                        bool hitBody = false;
+                        if (this._hornCtrl.GetState() == HornCtrl.HornState.Broken && this._hornCtrl.GetBrokenArrowID() != arrowCtrl.GetID())
                         {
-                            flag2 = true;
+                            hitBody = true;
                         }
-                        else if (!this._hornCtrl.GetArrowInForwardHornLine(component) || !this._hornCtrl.GetArrowInSideHornLine(component))
+                        else if (!this._hornCtrl.GetArrowInForwardHornLine(arrowCtrl) || !this._hornCtrl.GetArrowInSideHornLine(arrowCtrl))
                         {
-                            flag2 = true;
+                            hitBody = true;
                         }
-                        if (flag2)
+                        if (hitBody)
                         {
-                            flag = component.IsMaxWithAddPenetrateCount();
-                            this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, flag, false);
-                            if (flag)
+                            holdArrow = arrowCtrl.IsMaxWithAddPenetrateCount();
+                            this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, holdArrow, false);
+                            if (holdArrow)
                             {
-                                this.ArrowHold(coll, component);
+                                this.ArrowHold(coll, arrowCtrl);
                             }
                             this.DamageEffect(false);
                             this._hornCtrl.Dead();
-                            this.SetDie(coll.gameObject.transform.forward, component.GetID());
+                            this.SetDie(coll.gameObject.transform.forward, arrowCtrl.GetID());
                         }
                         else
                         {
                             this._isDead = false;
-                            this._hornCtrl.BreakHorn(component.GetID());
-                            component.Bounce(-7f);
+                            this._hornCtrl.BreakHorn(arrowCtrl.GetID());
+                            arrowCtrl.Bounce(-7f);
                             SoundMgr.Instance.PlayFX(11012, 1f);
                             this.SetDamagePause(true, 0.2f);
                         }
@@ -1607,14 +1607,14 @@ public class NPCCtrl : MonoBehaviour
                     case NPCCtrl.NPCLookType.Leader:
                         this.CreateBloodEffect(coll.transform.position, coll.transform.rotation, false, true);
                         this.DamageEffect(true);
-                        this.SetDie(coll.gameObject.transform.forward, component.GetID());
+                        this.SetDie(coll.gameObject.transform.forward, arrowCtrl.GetID());
                         this.LeaderDeadEffectOn();
                         break;
                     }
                 }
                 else if (this._npcDeadEffect == NPCCtrl.NPCDeadEffect.Stone || this._npcDeadEffect == NPCCtrl.NPCDeadEffect.Explosion)
                 {
-                    this.ArrowHold(coll, component);
+                    this.ArrowHold(coll, arrowCtrl);
                     this.DamageEffect(false);
                     if (this._npcDeadEffect == NPCCtrl.NPCDeadEffect.Stone)
                     {

@@ -21,7 +21,7 @@ public class DefenceMgr : MonoBehaviour
         Stone,
     }
 
-    private static int _objectMax = (int)15;
+    private static int _objectMax = 15;
 
     private Stack<GameObject>[] _mobPool;
     public GameObject[] _mobPrefab;
@@ -33,8 +33,8 @@ public class DefenceMgr : MonoBehaviour
     public GameObject _pcRecoverEffect;
     ParticleSystem _pcRecoverEffectParticle;
 
-    const float _xCount = (float)15;
-    const float _yCount = (float)22;
+    const float _xCount = 15;
+    const float _yCount = 22;
 
     struct MobGeneratorInfo
     {
@@ -190,8 +190,8 @@ public class DefenceMgr : MonoBehaviour
         _mobGeneratorInfo.w = (_mobGeneratorInfo.xEnd - _mobGeneratorInfo.xStart) / _xCount;
         _mobGeneratorInfo.h = (_mobGeneratorInfo.yEnd - _mobGeneratorInfo.yStart) / _yCount;
         _mobGeneratorInfo.phaseMax = DataMgr.Instance.GetDefenceModePhaseMax();
-        _mobGeneratorInfo.loofCount = (int)0;
-        _mobGeneratorInfo.currentPhaseIdx = (int)0;
+        _mobGeneratorInfo.loofCount = 0;
+        _mobGeneratorInfo.currentPhaseIdx = 0;
         _mobGeneratorInfo.bigWavePhaseCount = 0;
         _mobGeneratorInfo.noticeMobGenFlag = false;
         SetPhase();
