@@ -173,7 +173,7 @@ public class DefencePopupCtrl : MonoBehaviour {
         _itemCtrlArr                = new DefencePopupItemCtrl[count];
         for (int i = 0; i < count; i++)
         {
-            GameObject temp         = (GameObject)GameObject.Instantiate(_itemPrefab, _itemListCenter.transform);
+            GameObject temp         = GameObject.Instantiate(_itemPrefab, _itemListCenter.transform);
             if (i == 0)
             {
                 RectTransform rt    = temp.GetComponent<RectTransform>();

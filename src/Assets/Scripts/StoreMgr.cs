@@ -16,7 +16,7 @@ public class StoreMgr : Singleton<StoreMgr>
     public static new StoreMgr Instance
     {
         // 가상 이름(속성) Instance -> 실제 이름 mInstance.
-        get { return (StoreMgr)mInstance; }     // 타입 캐스팅 - Instance를 실제 사용한다면 무조건 StoreMgr로 만들어준다.
+        get { return mInstance; }
         set { mInstance = value; }
     }
 

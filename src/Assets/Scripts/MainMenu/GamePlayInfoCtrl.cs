@@ -250,8 +250,8 @@ public class GamePlayInfoCtrl : MonoBehaviour
                 break;
             case GamePlayInfoType.StoryStarInfo:
                 {
-                    float totalStar = (float)DataMgr.Instance.GetStageStarSum(-1);
-                    float maxStar = (float)DataMgr.Instance.GetStageStarMax();
+                    float totalStar = DataMgr.Instance.GetStageStarSum(-1);
+                    float maxStar = DataMgr.Instance.GetStageStarMax();
                     int remain = (int)(maxStar - totalStar);
                     float percent = (totalStar / maxStar) * 100.0f;
 

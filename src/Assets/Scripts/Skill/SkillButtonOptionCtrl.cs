@@ -169,8 +169,7 @@ public class SkillButtonOptionCtrl : MonoBehaviour
 
     private int GetSlotReadIdx(int slotID)
     {
-        int idx = (slotID % 10) + ((slotID / 10) * 3);
-        return idx;
+        return (slotID % 10) + ((slotID / 10) * 3);
     }
 
     public void SetSkillButtonScale(float s)
