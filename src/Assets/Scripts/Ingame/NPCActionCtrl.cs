@@ -885,8 +885,7 @@ public class NPCActionCtrl
 	#region Upate function
 	public float GetLookatAngle( Transform myTr, Vector3 targetPostion)
 	{
-		float ret = Vector3.Angle(myTr.forward, targetPostion - _npcCtrl._npcTr.position);
-		return ret;
+		return Vector3.Angle(myTr.forward, targetPostion - _npcCtrl._npcTr.position);
 	}
 	public bool CheckInSightAngleWithPosition(Vector3 position)
 	{
