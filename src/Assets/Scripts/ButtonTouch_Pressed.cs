@@ -4,6 +4,6 @@ public class ButtonTouch_Pressed : StateMachineBehaviour
 {
     override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        SoundMgr.Instance.PlayFX(0);
+        SoundMgr.Instance.PlayFX(SoundInfo.SFX.BUTTON);
     }
 }

@@ -730,9 +730,9 @@ public class MainMenuMgr : MonoBehaviour {
 
 		_defenceModeLockPopupCtrl.AddNoticeScaleEnd(NoticeDefenceModeLockPopupEnd);
 
-		_defenceModeOpenNumberMgr.SetNumber(DataMgr.Instance.GetGameSettingData(0) + 1, 0);
+		_defenceModeOpenNumberMgr.SetNumber(DataMgr.Instance.GetGameSettingData(DataMgr.GameSettingDataType.DefenceModeActiveLevel) + 1, 0);
 		
-		if (DataMgr.Instance.GetLastClearLevel() >= DataMgr.Instance.GetGameSettingData(0)) {
+		if (DataMgr.Instance.GetLastClearLevel() >= DataMgr.Instance.GetGameSettingData(DataMgr.GameSettingDataType.DefenceModeActiveLevel)) {
 			_defenceModeLock.SetActive(false);
 		}
 		else {
@@ -914,7 +914,7 @@ public class MainMenuMgr : MonoBehaviour {
 			_skinShopInfo.currentSkinIdx.SetValue(DataMgr.Instance.GetSelectedSkin());
 			_skinShopInfo.isOpen = true;
 			SetCurrentSkinInfo();
-			SoundMgr.Instance.PlayFX(4, 1.0f);
+			SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 
 			_skinShopDiscountPopup.SetActive(false);
 		}
@@ -1306,7 +1306,7 @@ public class MainMenuMgr : MonoBehaviour {
 
 		_defenceModePopupMovingCtrl.StartMove(1, 0.2f, 0.04f, 0.7f, false);
 		_defenceModePopupCtrl.Reflesh();
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public void CloseDefenceModeStartPopup() {
@@ -1318,7 +1318,7 @@ public class MainMenuMgr : MonoBehaviour {
 
 		SyncDefenceModeLevelSelect();
 
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public void OpenStoryModeLevelList() {
@@ -1327,7 +1327,7 @@ public class MainMenuMgr : MonoBehaviour {
 		_storyModeInfoMovingCtrl.StartMove(1, 0.0f, -0.07f, _changeDifficultyEffectTime, false);
 
 		_storyLevelListMovingCtrl.StartMove(1, 0.2f, 0.07f, 0.6f, false);
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public void CloseStoryModeLevelList() {
@@ -1336,7 +1336,7 @@ public class MainMenuMgr : MonoBehaviour {
 		_storyModeInfoMovingCtrl.StartMove(0, 0.2f, 0.07f, 0.6f, false);
 
 		_storyLevelListMovingCtrl.StartMove(0, 0.0f, -0.1f, _changeDifficultyEffectTime, false);
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 
@@ -1782,7 +1782,7 @@ public class MainMenuMgr : MonoBehaviour {
 		_popupPanelImage.color = new Color(_popupPanelImageFirstColor.r, _popupPanelImageFirstColor.g, _popupPanelImageFirstColor.b, 0.0f);
 
 		SetActiveGPGSButton(false);
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public void CloseCurrentPopup() {
@@ -1814,7 +1814,7 @@ public class MainMenuMgr : MonoBehaviour {
 
 			_currentPopupType = PopupType.None;
 			_popupState = PopupState.Close;
-			SoundMgr.Instance.PlayFX(4, 1.0f);
+			SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 		}
 	}
 
@@ -2159,7 +2159,7 @@ public class MainMenuMgr : MonoBehaviour {
 	}
 
 	public void OnClickDefenceMode() {
-		if (DataMgr.Instance.GetLastClearLevel() >= DataMgr.Instance.GetGameSettingData(0)) {
+		if (DataMgr.Instance.GetLastClearLevel() >= DataMgr.Instance.GetGameSettingData(DataMgr.GameSettingDataType.DefenceModeActiveLevel)) {
 			OpenDefenceModeStartPopup();
 		}
 		else {
@@ -2375,12 +2375,12 @@ public class MainMenuMgr : MonoBehaviour {
 		_skillOptionBG.SetActive(true);
 		_skillOptionPopupCtrl.SetScale(0);
 		_skillOptionPopupCtrl.StartScale(1, 0.2f, 0.05f, 0.7f, false);
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public void OnClickSkillOptionPopupClose() {
 		_skillOptionPopupCtrl.StartScale(0, 0.0f, -0.05f, _changeDifficultyEffectTime, false);
-		SoundMgr.Instance.PlayFX(4, 1.0f);
+		SoundMgr.Instance.PlayFX(SoundInfo.SFX.POPUP_ON, 1.0f);
 	}
 
 	public static MainMenuMgr instance = null;

@@ -161,7 +161,7 @@ public class TutorialUI : MonoBehaviour
     public  void OnClickOkButton()
     {
         TutorialMgr.Instance.OnClickOkButton();
-        SoundMgr.Instance.PlayFX(0, 1f);
+        SoundMgr.Instance.PlayFX(SoundInfo.SFX.BUTTON, 1f);
     }
 
 }

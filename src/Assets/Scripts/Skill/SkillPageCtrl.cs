@@ -348,7 +348,7 @@ public class SkillPageCtrl : MonoBehaviour {
         } else {
             // 선택가능 각 스킬 팝업 체크박스 앞의 화살표를 모두 나타냄
             if (DataMgr.Instance.SelectedSkillInOpenLevel(openLevel) == InGameMgr.SkillType.EndIdx) {
-                SoundMgr.Instance.PlayFX(0, 1f);
+                SoundMgr.Instance.PlayFX(SoundInfo.SFX.BUTTON, 1f);
                 int iconListIdx = GetIconLineNumber(openLevel);
                 for (int i = 0; i < _iconCtrlArr_LineNumber[iconListIdx].Count; i++) {
                     SkillPageIconCtrl tempSkillPageCtrl = _iconCtrlArr_LineNumber[iconListIdx][i];
